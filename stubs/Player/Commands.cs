@@ -1,0 +1,117 @@
+// Part of the start: the typed commands, as a person playing the game would give them.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    public static string Run(string line)
+    {
+        string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+            return "";
+        string arg = words.Length > 1 ? words[1].Trim() : "";
+        switch (words[0])
+        {
+            case "show": return Show();
+            case "tap": return Tap(arg);
+            case "click": return Click(arg);
+            case "press": return Press(arg);
+            case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
+            case "link": return Link(arg);
+            default: return "unknown command: " + words[0];
+        }
+    }
+
+    public static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    public static string Show()
+    {
+        var text = new StringBuilder();
+        text.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+        foreach (GameObject go in Host.ActiveObjects())
+        {
+            if (!go.activeInHierarchy)
+                continue;
+            Text label = go.GetComponent<Text>();
+            if (label != null && label.enabled)
+                text.AppendLine("text " + PathOf(go.transform) + ": " + label.text);
+            Button button = go.GetComponent<Button>();
+            if (button != null && button.enabled && button.IsInteractable())
+                text.AppendLine("button " + PathOf(go.transform));
+        }
+        return text.ToString().TrimEnd();
+    }
+
+    public static string Tap(string path)
+    {
+        GameObject go = Host.FindByPath(path);
+        if (go == null)
+            return "no object at " + path;
+        Button button = go.GetComponent<Button>();
+        if (button == null)
+            return "no button at " + path;
+        if (!go.activeInHierarchy)
+            return "not active: " + path;
+        if (!button.IsInteractable())
+            return "not interactable: " + path;
+        Host.SetTouches(new Touch { phase = TouchPhase.Began });
+        button.onClick.Invoke();
+        Host.Step();
+        Host.SetTouches(new Touch { phase = TouchPhase.Ended });
+        Host.Step();
+        return "ok";
+    }
+
+    public static string Click(string xy)
+    {
+        string[] parts = xy.Split(' ');
+        var position = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), 0f);
+        Host.SetMouse(position, true);
+        Host.Step();
+        Host.SetMouse(position, false);
+        Host.Step();
+        return "ok";
+    }
+
+    public static string Press(string name)
+    {
+        var button = (Gamepad.Button)Enum.Parse(typeof(Gamepad.Button), name.ToUpperInvariant());
+        // The key that the device sends for the button, as the game's input layer reads it.
+        var keys = (KeyCode[])typeof(Gamepad).GetField("buttonKeys", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Host.SetKey(keys[(int)button], true);
+        Host.Step();
+        Host.SetKey(keys[(int)button], false);
+        Host.Step();
+        return "ok";
+    }
+
+    /// <summary>The game goes to the background and is opened again with the link, as Android does.</summary>
+    public static string Link(string url)
+    {
+        SendToAll("OnApplicationPause", true);
+        Host.LaunchIntentData = url;
+        SendToAll("OnApplicationPause", false);
+        Host.Step();
+        return "ok";
+    }
+
+    static void SendToAll(string message, object value)
+    {
+        foreach (GameObject go in Host.ActiveObjects())
+            foreach (Component component in go.GetComponents<Component>())
+            {
+                MethodInfo method = component.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (method != null)
+                    method.Invoke(component, new[] { value });
+            }
+    }
+}

@@ -41,7 +41,6 @@ public static class BrakesReplayManager
     private static bool bRecordingActive;
     private static bool bCrashRecorded;
     private static bool bRestRecorded;
-    private static bool bUpdatingGhost;
 
     private static Updater updater;
 
@@ -155,6 +154,9 @@ public static class BrakesReplayManager
 
         if (bRecordingActive)
         {
+            // A crashed run that ends before its rider rests (off a cliff, say) takes its end as
+            // the rest, so that its playback ends there too.
+            OnRiderRested();
             bRecordingActive = false;
             currentReplay.DeactivateVehicleRecorder();
             currentReplay.DeactivateRagdollRecorder();
@@ -170,8 +172,8 @@ public static class BrakesReplayManager
 
         Vehicle.onVehicleCrashed -= OnVehicleCrashed;
         Vehicle.onVehicleCrashed += OnVehicleCrashed;
-        Vehicle.onVehicleCliffed -= OnVehicleCrashed;
-        Vehicle.onVehicleCliffed += OnVehicleCrashed;
+        Vehicle.onVehicleCliffed -= OnVehicleCliffed;
+        Vehicle.onVehicleCliffed += OnVehicleCliffed;
         Driver.OnBecameRested -= OnRiderRested;
         Driver.OnBecameRested += OnRiderRested;
         GameOverScreen.onDisplayed -= NotifyOnGameEnd;
@@ -183,18 +185,7 @@ public static class BrakesReplayManager
         if (currentReplay != null)
             currentReplay.Update();
         if (ghostReplay != null)
-        {
-            // The ghost's crash is played through Vehicle.Crash; it is not the player's crash.
-            bUpdatingGhost = true;
-            try
-            {
-                ghostReplay.Update();
-            }
-            finally
-            {
-                bUpdatingGhost = false;
-            }
-        }
+            ghostReplay.Update();
     }
 
     /// <summary>
@@ -228,11 +219,24 @@ public static class BrakesReplayManager
 
     private static void OnVehicleCrashed()
     {
-        if (!bRecordingActive || bCrashRecorded || bUpdatingGhost)
+        if (!bRecordingActive || bCrashRecorded)
             return;
         bCrashRecorded = true;
         currentReplay.crashTimestamp = Time.time - currentReplay.timestampAtStart;
         currentReplay.DeactivateVehicleRecorder();
+        currentReplay.ActivateRagdollRecorder();
+    }
+
+    /// <summary>
+    /// Off a cliff the rider stays on the falling vehicle, so both go on being recorded. Playback
+    /// of the ragdoll crashes the target, as for any crash.
+    /// </summary>
+    private static void OnVehicleCliffed()
+    {
+        if (!bRecordingActive || bCrashRecorded)
+            return;
+        bCrashRecorded = true;
+        currentReplay.crashTimestamp = Time.time - currentReplay.timestampAtStart;
         currentReplay.ActivateRagdollRecorder();
     }
 

@@ -35,7 +35,7 @@ public class FXManager : MonoBehaviour
 
     public void CreateFX(FXType type, Vector3 position, Quaternion rotation)
     {
-        if (BrakesReplayManager.RecordingReplay())
+        if (BrakesReplayManager.RecordingReplay() || BrakesReplayManager.ChallengingReplay())
             BrakesReplayManager.currentReplay.AddFxItem((int)type, position, rotation);
 
         GameObject effect = Instantiate(GetPrefab(type));

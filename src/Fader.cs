@@ -61,7 +61,8 @@ public class Fader : MonoBehaviour
     }
 
     /// <summary>
-    /// Fades from the current level to black, then calls onComplete.
+    /// Fades from the current level to black, calls onComplete (which switches the screen or loads
+    /// a scene), then fades back to clear over the same time unless onComplete started a fade.
     /// </summary>
     public void FadeOut(float duration, bool unscaledTime, Action onComplete)
     {
@@ -110,6 +111,13 @@ public class Fader : MonoBehaviour
             if (callback != null)
             {
                 callback();
+            }
+
+            // The start button's fade out switches to the game screen, which never fades itself
+            // in, so a fade out ends by clearing again; a screen that fades in replaces this.
+            if (!fading && toLevel > 0f)
+            {
+                StartFade(0f, duration, unscaledTime, null);
             }
         }
     }

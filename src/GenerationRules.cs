@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Text;
 
 /// <summary>
 /// This is a value type, so changing a copy leaves the original unchanged.
@@ -51,7 +50,7 @@ public class GenerationRules
       asset = Resources.Load<TextAsset>(path + "_" + hash);
     if (asset == null)
       asset = Resources.Load<TextAsset>(path);
-    return Parse(Encoding.UTF8.GetString(asset.bytes));
+    return Parse(asset.text);
   }
 
 

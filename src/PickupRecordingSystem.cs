@@ -21,9 +21,6 @@ public class PickupRecordingSystem
     private List<ClaimedPickup> claimedPickups = new List<ClaimedPickup>();
     private int nextClaimedPickup;
 
-    // Set while a replay hands back its claims, so the pickups it applies are not recorded again.
-    private static bool bApplyingClaim;
-
     public PickupRecordingSystem(Action<int, float> applyClaimedPickup)
     {
         this.applyClaimedPickup = applyClaimedPickup;
@@ -46,8 +43,6 @@ public class PickupRecordingSystem
 
     public void AddClaimedPickup(float timestamp, int type, float duration)
     {
-        if (bApplyingClaim)
-            return;
         ClaimedPickup claim = new ClaimedPickup();
         claim.timestamp = timestamp;
         claim.type = type;
@@ -63,15 +58,7 @@ public class PickupRecordingSystem
         while (nextClaimedPickup < claimedPickups.Count && claimedPickups[nextClaimedPickup].timestamp <= timestamp)
         {
             ClaimedPickup claim = claimedPickups[nextClaimedPickup++];
-            bApplyingClaim = true;
-            try
-            {
-                applyClaimedPickup(claim.type, claim.duration);
-            }
-            finally
-            {
-                bApplyingClaim = false;
-            }
+            applyClaimedPickup(claim.type, claim.duration);
         }
     }
 

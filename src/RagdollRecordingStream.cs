@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Records the rider's ragdoll: the position and rotation of the pelvis and of each limb. On
-/// playback the bodies are held kinematic and follow the recording.
+/// Records the rider's ragdoll: the position and rotation of the pelvis and of each limb, and
+/// plays them back on the bodies.
 /// </summary>
 public class RagdollRecordingStream : BaseRecordingStream
 {
@@ -56,32 +56,6 @@ public class RagdollRecordingStream : BaseRecordingStream
         {
             bodies[i].position = Vector3.Lerp(fr1.positions[i], fr2.positions[i], interpolation);
             bodies[i].rotation = Quaternion.Slerp(fr1.rotations[i], fr2.rotations[i], interpolation);
-        }
-    }
-
-    public override void StartedPlayback()
-    {
-        // The callback crashes the target first, which frees the ragdoll; the bodies are then
-        // held by the recording.
-        base.StartedPlayback();
-        for (int i = 0; i < bodies.Length; i++)
-        {
-            bodies[i].isKinematic = true;
-        }
-    }
-
-    public override void FinishedPlayback()
-    {
-        if (bReturnPhysics)
-            ReturnPhysics();
-        base.FinishedPlayback();
-    }
-
-    public override void ReturnPhysics()
-    {
-        for (int i = 0; i < bodies.Length; i++)
-        {
-            bodies[i].isKinematic = false;
         }
     }
 

@@ -89,7 +89,7 @@ public class VehicleAbilityManager : MonoBehaviour
     /// </summary>
     void ActivateAbility(Vehicle.Ability ability, float duration)
     {
-        if (BrakesReplayManager.RecordingReplay())
+        if (BrakesReplayManager.RecordingReplay() || BrakesReplayManager.ChallengingReplay())
             BrakesReplayManager.currentReplay.AddClaimedPickup((int)PickupManager.pickupTypebyVehicleAbility[(int)ability], duration);
         ActivateAbilityForReplay(ability, duration);
     }

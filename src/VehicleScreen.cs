@@ -651,6 +651,7 @@ public class VehicleScreen : MonoBehaviour
                 GameData.SetVehicleUnlocked(vehicleIndex);
                 GameData.AddCoinsByCoinsForCars(info.bonusCoins);
                 GameData.Save();
+                PopulateCarCategories();
 
                 Analytics.CoinsForProductEvent("Purchased", info.id);
             }

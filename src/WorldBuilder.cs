@@ -364,7 +364,7 @@ public class WorldBuilder : MonoBehaviour
     float atZ = target.position.z;
     int tries = 0;
     // The gap is truncated to int before the comparison.
-    while ((int)(lastSection.endPoint.position.z - atZ) < minDistanceFromEnd && tries++ < 40)
+    while ((int)(lastSection.GetEndPoint().position.z - atZ) < minDistanceFromEnd && tries++ < 40)
     {
       AddSection();
     }

@@ -61,9 +61,13 @@ namespace UnityEngine
                 return true;
             }
 
+            // As in Android, unbinding a connection that is not bound throws.
             public void unbindService(AndroidJavaProxy conn)
             {
-                boundConnections.Remove(conn);
+                if (!boundConnections.Remove(conn))
+                {
+                    throw new AndroidJavaException("java.lang.IllegalArgumentException: Service not registered");
+                }
             }
         }
 

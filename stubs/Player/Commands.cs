@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -24,6 +25,7 @@ public static class Commands
             case "press": return Press(arg);
             case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
             case "link": return Link(arg);
+            case "crash": return Crash();
             default: return "unknown command: " + words[0];
         }
     }
@@ -37,6 +39,8 @@ public static class Commands
     {
         var text = new StringBuilder();
         text.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+        if (HUDManager.instance != null)
+            text.AppendLine("screen: " + HUDManager.instance.GetCurrentScreen());
         foreach (GameObject go in Host.ActiveObjects())
         {
             if (!go.activeInHierarchy)
@@ -63,10 +67,12 @@ public static class Commands
             return "not active: " + path;
         if (!button.IsInteractable())
             return "not interactable: " + path;
-        Host.SetTouches(new Touch { phase = TouchPhase.Began });
-        button.onClick.Invoke();
+        // The button clicks when the finger lifts, before the scripts' Update of that frame.
+        Vector2 position = go.transform.position;
+        Host.SetTouches(new Touch { phase = TouchPhase.Began, position = position });
         Host.Step();
-        Host.SetTouches(new Touch { phase = TouchPhase.Ended });
+        Host.SetTouches(new Touch { phase = TouchPhase.Ended, position = position });
+        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current) { position = position }, ExecuteEvents.pointerClickHandler);
         Host.Step();
         return "ok";
     }
@@ -94,6 +100,17 @@ public static class Commands
         return "ok";
     }
 
+    /// <summary>The player's vehicle hits a wall, as the engine's physics would report it.</summary>
+    public static string Crash()
+    {
+        if (GameManager.instance == null || GameManager.instance.playerVehicle == null)
+            return "no vehicle";
+        var hit = new Collision { relativeVelocity = Vector3.back * 10f, collider = new GameObject("Wall").AddComponent<BoxCollider>() };
+        typeof(Vehicle).GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameManager.instance.playerVehicle, new object[] { hit });
+        Host.Step();
+        return "ok";
+    }
+
     /// <summary>The game goes to the background and is opened again with the link, as Android does.</summary>
     public static string Link(string url)
     {
@@ -107,11 +124,12 @@ public static class Commands
     static void SendToAll(string message, object value)
     {
         foreach (GameObject go in Host.ActiveObjects())
-            foreach (Component component in go.GetComponents<Component>())
-            {
-                MethodInfo method = component.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (method != null)
-                    method.Invoke(component, new[] { value });
-            }
+            if (go.activeInHierarchy)
+                foreach (Component component in go.GetComponents<Component>())
+                {
+                    MethodInfo method = component.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (method != null)
+                        method.Invoke(component, new[] { value });
+                }
     }
 }

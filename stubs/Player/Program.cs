@@ -17,7 +17,8 @@ public static class Program
             Host.LaunchIntentData = args[link + 1];
         Scenes.Register();
         SceneManager.LoadScene(1);
-        Host.Step();
+        // The start screen's fade in: clicks count once it is over.
+        Host.Run(0.5f);
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -6,7 +6,7 @@ public static class Analytics
 {
     static void Log(string line)
     {
-        Host.Log.Add("Analytics: " + line);
+        Host.WriteLog("Analytics: " + line);
     }
 
     public static void LogException(Exception ex, bool a)

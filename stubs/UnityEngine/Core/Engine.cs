@@ -847,6 +847,14 @@ namespace UnityEngine
         // Host.Reset: every object is dropped without messages.
         internal static void Clear()
         {
+            // Scene objects go as they do when a scene is unloaded: OnDisable and OnDestroy drop their hooks.
+            foreach (GameObject go in sceneObjects.ToArray())
+            {
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
             List<GameObject> all = new List<GameObject>(sceneObjects);
             all.AddRange(prefabs.Values);
             foreach (GameObject go in all)

@@ -195,11 +195,9 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
+            // The object itself is always searched (as Unity's docs say); includeInactive picks the children.
             List<T> found = new List<T>();
-            if (includeInactive || activeInHierarchy)
-            {
-                CollectInChildren(this, includeInactive, found);
-            }
+            CollectInChildren(this, includeInactive, found);
             return found.ToArray();
         }
 

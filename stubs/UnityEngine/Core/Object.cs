@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         static int s_NextId;
 
-        internal string m_Name;
+        internal string m_Name = "";   // Unity names a new object ""
         internal bool m_Destroyed;
         internal int m_InstanceId = ++s_NextId;
 

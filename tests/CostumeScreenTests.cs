@@ -1,0 +1,152 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class CostumeScreenTests : TestHost
+{
+    const string Screen = "Canvas/CostumeScreen/";
+
+    static void Open()
+    {
+        SceneManager.LoadScene("CostumeSelection");
+        Host.Run(0.3f);
+    }
+
+    static void Tap(string path)
+    {
+        Assert.Equal("ok", Commands.Tap(Screen + path));
+    }
+
+    static string Text(string path)
+    {
+        return Host.FindByPath(Screen + path).GetComponent<Text>().text;
+    }
+
+    static bool Active(string path)
+    {
+        return Host.FindByPath(path).activeInHierarchy;
+    }
+
+    static string Shown()
+    {
+        return Text("CostumeName") + " " + Text("CostumeName/Order");
+    }
+
+    /// <summary>The doll on show and the mesh on its torso.</summary>
+    static string Doll()
+    {
+        string doll = Active("DollMale") ? "DollMale" : "DollFemale";
+        Assert.False(Active("DollMale") && Active("DollFemale"));
+        return doll + ": " + Host.FindByPath(doll + "/Pelvis/Torso").GetComponent<MeshFilter>().sharedMesh.name;
+    }
+
+    /// <summary>The active children of the crash effect and trail previews and of the effects panel.</summary>
+    static string Effects()
+    {
+        string shown = "";
+        foreach (string path in new[] { "CrashEffectsPreview", "ObjectTrailPreview", Screen + "SpecialWindow/Effects" })
+            foreach (Transform child in Host.FindByPath(path).transform)
+                if (child.gameObject.activeSelf)
+                    shown += child.name + " ";
+        return shown.Trim();
+    }
+
+    [Fact]
+    public void PickingTheFemaleRidersCostume_DressesTheDoll_ShowsItsEffects_AndUseSavesIt()
+    {
+        GameData.SetCostumeUnlocked(5);
+        Open();
+        Assert.Equal("Rider 1/5", Shown());
+        Assert.Equal("DollMale: rider Torso Instance", Doll());
+
+        Tap("ToFemale");
+        Assert.Equal("Racer 1/5", Shown());
+        Assert.Equal("DollFemale: racer Torso Instance", Doll());
+        Tap("BodyNext");
+        Tap("BodyNext");
+        Assert.Equal("Pop Star 3/5", Shown());
+        Assert.Equal("DollFemale: popstar Torso Instance", Doll());
+        Assert.Equal("Confetti Rainbow Confetti", Effects());
+        Tap("Use");
+        Host.Run(0.3f);
+
+        GameData.Load();
+        Assert.Equal(1, GameData.GetDriver());
+        Assert.Equal(5, GameData.GetCostume(1));
+        Assert.Equal(0, GameData.GetCostume(0));
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void Rows_WrapAndKeepTheirPlace_AndTheOwnedRowIsByName()
+    {
+        GameData.SetCostumeUnlocked(9);
+        Open();
+        Tap("BodyPrevious");
+        Assert.Equal("Santa 5/5", Shown());
+        Assert.Equal("Confetti Rainbow Confetti", Effects());
+        Tap("BodyNext");
+        Assert.Equal("Rider 1/5", Shown());
+        Assert.Equal("", Effects());
+        Tap("BodyPrevious");
+
+        Tap("ToFemale");
+        Tap("BodyPrevious");
+        Assert.Equal("Robot 5/5", Shown());
+        Assert.Equal("Sparks Fire Sparks", Effects());
+        Tap("ToMale");
+        Assert.Equal("Santa 5/5", Shown());
+
+        Tap("ToOwned");
+        Assert.Equal("Rider 2/3", Shown());
+        Tap("BodyNext");
+        Assert.Equal("Robot 3/3", Shown());
+        Assert.Equal("DollFemale: robot Torso Instance", Doll());
+        Tap("BodyNext");
+        Assert.Equal("Racer 1/3", Shown());
+        Tap("ToFemale");
+        Assert.Equal("Robot 5/5", Shown());
+    }
+
+    [Fact]
+    public void OpensOnADeepLinksCostume_AndAVanWithItsOwnRiderDressesTheDefaultCostumeAsHim()
+    {
+        CostumeScreen.showThisCostume = 7;
+        Open();
+        Assert.Equal("Witch 4/5", Shown());
+        Assert.Equal("DollFemale: witch Torso Instance", Doll());
+
+        GameData.SetVehicleUnlocked(7);
+        GameData.SetVehicle(7);
+        Open();
+        Assert.Equal("Rider 1/5", Shown());
+        Assert.Equal("DollMale: IceCreamMan Torso Instance", Doll());
+    }
+
+    [Fact]
+    public void Buy_AsksTheStore_WhichAnswersUnpaid_ACostumeNotForSaleHasNoBuy_AndBackSavesNothing()
+    {
+        StoreManager.PutUpForSale("astronaut", "$1.99");
+        Open();
+        Tap("BodyNext");
+        Assert.Equal("Astronaut 2/5", Shown());
+        Assert.False(Active(Screen + "Use"));
+        Assert.Equal("$1.99", Text("Buy/Text"));
+
+        Tap("Buy");
+        Assert.Equal("Purchase failed.", Text("TransactionStatus/Text"));
+        Assert.True(Active(Screen + "TransactionStatus"));
+        Assert.False(GameData.GetCostumeAvailable(2));
+        Assert.True(Host.FindByPath(Screen + "Buy").GetComponent<Button>().interactable);
+
+        Tap("BodyNext");
+        Assert.False(Active(Screen + "Buy"));
+        Assert.True(Active(Screen + "AvailabilityNote"));
+        Tap("Back");
+        Host.Run(0.3f);
+        GameData.Load();
+        Assert.Equal(0, GameData.GetCostume(0));
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+}

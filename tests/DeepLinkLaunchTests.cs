@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class DeepLinkLaunchTests : MenuTest
+{
+    static string Shown(string path)
+    {
+        return Host.FindByPath(path).GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void AVehicleLink_OpensTheVehicleShowroomOnThatVehicle()
+    {
+        Host.LaunchIntentData = "failyrider://vehicle/pickup";
+        Launch();
+        Host.Run(0.5f);
+
+        Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);
+        Assert.Equal("Pickup Truck", Shown("Canvas/VehicleScreen/CarName"));
+    }
+
+    [Theory]
+    [InlineData("failyrider://costume/3")]
+    [InlineData("failyrider://costume/pilot")]
+    public void ACostumeLink_ByIndexOrId_OpensTheCostumeShowroomOnThatCostume(string link)
+    {
+        Host.LaunchIntentData = link;
+        Launch();
+        Host.Run(0.5f);
+
+        Assert.Equal("CostumeSelection", SceneManager.GetActiveScene().name);
+        Assert.Equal("Pilot", Shown("Canvas/CostumeScreen/CostumeName"));
+    }
+
+    [Theory]
+    [InlineData("failyrider://vehicle/hovercraft")]
+    [InlineData("failyrider://vehicle/8")]
+    [InlineData("failyrider://costume/-1")]
+    [InlineData("otherscheme://vehicle/pickup")]
+    public void AnUnknownVehicleOrCostume_OrAnotherScheme_IsLeftAlone(string link)
+    {
+        Host.LaunchIntentData = link;
+        Launch();
+        Host.Run(0.5f);
+
+        Assert.Equal("Main", SceneManager.GetActiveScene().name);
+        Assert.Equal(HUDManager.Screen.Start, HUDManager.instance.GetCurrentScreen());
+    }
+
+    [Fact]
+    public void ALinkThatOpensTheRunningGame_IsHandledOnItsReturn()
+    {
+        Launch();
+        Assert.Equal("ok", Commands.Link("failyrider://vehicle/scooter"));
+        Host.Run(0.5f);
+
+        Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);
+        Assert.Equal("Scooter", Shown("Canvas/VehicleScreen/CarName"));
+    }
+}

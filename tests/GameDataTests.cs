@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+
+public class GameDataTests : TestHost
+{
+    [Fact]
+    public void WhatIsSavedIsThereAfterAFreshLoadAndCoinsChangeTheTotal()
+    {
+        Assert.Equal(0, GameData.GetTotalCoinCount());
+        Assert.True(GameData.GetVehicleAvailable(0));
+        Assert.False(GameData.GetVehicleAvailable(1));
+        Assert.Equal(new[] { 0, 1 }, new[] { GameData.GetCostume(0), GameData.GetCostume(1) });
+
+        GameData.AddCoinsByAd(50);
+        GameData.AddCoinsByCoinsForCars(100);
+        GameData.SpendCoinsOnProduct(30);
+        Assert.Equal(120, GameData.GetTotalCoinCount());
+        GameData.SetVehicleUnlocked(5);
+        GameData.SetVehicle(5);
+        GameData.SetCostumeUnlocked(3);
+        GameData.SetDriver(1);
+        GameData.SetCostume(1, 3);
+        GameData.travelledDistance = 420f;
+        GameData.ApplySessionStats();
+        GameData.Save();
+        GameData.AddCoinsByAd(1000);
+
+        GameData.Load();
+        Assert.Equal(120, GameData.GetTotalCoinCount());
+        Assert.True(GameData.GetVehicleAvailable(5));
+        Assert.Equal(5, GameData.GetVehicle());
+        Assert.True(GameData.GetCostumeAvailable(3));
+        Assert.Equal(1, GameData.GetDriver());
+        Assert.Equal(3, GameData.GetCostume(1));
+        Assert.Equal(420f, GameData.GetTravelledDistanceMax());
+    }
+
+    [Fact]
+    public void OnlyABetterRunRaisesTheBestDistance()
+    {
+        GameData.travelledDistance = 300f;
+        GameData.ApplySessionStats();
+        GameData.ResetSessionStats();
+        Assert.Equal(0f, GameData.travelledDistance);
+        GameData.travelledDistance = 200f;
+        GameData.ApplySessionStats();
+        Assert.Equal(300f, GameData.GetTravelledDistanceMax());
+    }
+
+    /// <summary>
+    /// The trial lasts fifteen minutes of real time, which no test may pass: this shows the offer,
+    /// the trial vehicle driven while it runs (kept across a fresh load), and the trial ended.
+    /// </summary>
+    [Fact]
+    public void ATrialIsOfferedDrivenWhileItRunsAndEnded()
+    {
+        int limo = VehicleInfoSet.instance.GetIndex("limo");
+        Assert.True(GameData.IsTrialAvailable());
+        GameData.ActivateTrial(limo);
+        Assert.False(GameData.IsTrialAvailable());
+        Assert.False(GameData.IsTrialComplete());
+        Assert.Equal(limo, GameData.GetTrialVehicle());
+        Assert.Equal(0, GameData.GetPrimaryVehicle());
+        GameData.Save();
+        GameData.Load();
+        Assert.Equal("limo", Play.Load().vehicleInfo.id);
+
+        GameData.CancelTrial();
+        Assert.Equal(-1, GameData.GetTrialVehicle());
+        Assert.True(GameData.IsTrialAvailable());
+        Assert.Equal("sedan", Play.Load().vehicleInfo.id);
+    }
+
+    [Fact]
+    public void NoTrialIsOfferedWhenEveryVehicleIsOwned()
+    {
+        for (int i = 0; i < VehicleInfoSet.instance.data.Length; i++)
+            GameData.SetVehicleUnlocked(i);
+        Assert.False(GameData.IsTrialAvailable());
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class ThemeTests : TestHost, IDisposable
+{
+    /// <summary>As at a new start: the theme set loads again and no theme is picked yet.</summary>
+    static void ForgetTheme()
+    {
+        foreach (var theme in ThemeInfoSet.instance.data)
+            UnityEngine.Object.DestroyImmediate(theme);
+        UnityEngine.Object.DestroyImmediate(ThemeInfoSet.instance);
+    }
+
+    public void Dispose()
+    {
+        ThemeInfo.themeOverride = -1;
+        ThemeInfo.SetTheme(0);
+    }
+
+    [Fact]
+    public void TheSavedPreferencePicksTheThemeTheWorldAndTheLight()
+    {
+        ThemeInfo.SetThemePreference(2);
+        ForgetTheme();
+        SceneManager.LoadScene(1);
+        Host.Step();
+
+        Assert.Equal(2, ThemeInfo.currentIndex);
+        var theme = ThemeInfo.current;
+        Assert.True(theme.GetState("snow"));
+        Assert.False(theme.GetState("Snow"));
+        Assert.False(theme.GetState("desert"));
+        Assert.Equal("SnowTree(Clone)", Host.FindByPath("StartSection/Landmark").transform.GetChild(0).name);
+
+        theme.ApplyAmbientLightSettings();
+        Assert.Equal(theme.ambientSkyColor, RenderSettings.ambientSkyColor);
+        Assert.Equal(theme.ambientEquatorColor, RenderSettings.ambientEquatorColor);
+        Assert.Equal(theme.ambientGroundColor, RenderSettings.ambientGroundColor);
+        Assert.NotEqual(ThemeInfoSet.instance.data[0].ambientSkyColor, theme.ambientSkyColor);
+    }
+
+    [Theory]
+    [InlineData(-1)]
+    [InlineData(4)]
+    public void ARandomOrUnknownPreferencePicksARandomThemeInRange(int preference)
+    {
+        ThemeInfo.SetThemePreference(preference);
+        var picked = new HashSet<int>();
+        for (int seed = 0; seed < 40; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            ForgetTheme();
+            Assert.NotNull(ThemeInfo.current);
+            picked.Add(ThemeInfo.currentIndex);
+        }
+        Assert.Equal(new[] { 0, 1, 2, 3 }, picked.OrderBy(i => i));
+    }
+
+    [Fact]
+    public void ThemeOverrideWinsOverThePreference()
+    {
+        ThemeInfo.SetThemePreference(1);
+        ThemeInfo.themeOverride = 3;
+        ForgetTheme();
+        Assert.True(ThemeInfo.current.GetState("battle"));
+        Assert.Equal(3, ThemeInfo.currentIndex);
+    }
+}

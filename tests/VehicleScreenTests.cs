@@ -1,0 +1,201 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class VehicleScreenTests : TestHost
+{
+    const string Screen = "Canvas/VehicleScreen/";
+
+    static void Open()
+    {
+        SceneManager.LoadScene("VehicleSelection");
+        Host.Run(0.3f);
+    }
+
+    static void Tap(string path)
+    {
+        Assert.Equal("ok", Commands.Tap(Screen + path));
+    }
+
+    static string Text(string path)
+    {
+        return Host.FindByPath(Screen + path).GetComponent<Text>().text;
+    }
+
+    static bool Active(string path)
+    {
+        return Host.FindByPath(Screen + path).activeInHierarchy;
+    }
+
+    static string Shown()
+    {
+        return Text("CarName") + " " + Text("Order");
+    }
+
+    /// <summary>A trial of the vehicle that started long enough ago to have ended.</summary>
+    static void SaveEndedTrial(int vehicle)
+    {
+        GameData.ActivateTrial(vehicle);
+        GameData.Save();
+        string file = Path.Combine(Application.persistentDataPath, "savegame.json");
+        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"trialStartTicks\":\\d+", "\"trialStartTicks\":0"));
+        GameData.Load();
+    }
+
+    [Fact]
+    public void BuyWithCoins_UnlocksAfterTheWait_ThenUseSavesTheCarAndGoesBack()
+    {
+        GameData.AddCoinsByAd(130);
+        StoreManager.PutUpForSale("hatchback", "$0.99");
+        Open();
+
+        Tap("Next");
+        Assert.Equal("Hatchback 2/4", Shown());
+        Assert.False(Active("Use"));
+        Tap("Buy");
+        Assert.Equal("100", Text("PurchaseDialog/Coins/Text"));
+        Tap("PurchaseDialog/Coins");
+        Host.Run(2.8f);
+        Assert.Equal("Purchasing...", Text("TransactionStatus/Text"));
+        Assert.False(GameData.GetVehicleAvailable(1));
+        Host.Run(0.3f);
+
+        Assert.Equal("Purchase successful!", Text("TransactionStatus/Text"));
+        Assert.Equal(30, GameData.GetTotalCoinCount());
+        Assert.False(Active("Buy"));
+        Tap("MycarsButton");
+        Assert.Equal("Sedan 1/2", Shown());
+        Tap("Next");
+        Assert.Equal("Hatchback 2/2", Shown());
+        Tap("Use");
+        Host.Run(0.3f);
+        GameData.Load();
+        Assert.Equal(1, GameData.GetVehicle());
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void Opens_OnTheSavedCar_ADeepLinksCarOnce_OrAnEndedTrialsCar_WhichBackForgets()
+    {
+        GameData.SetVehicleUnlocked(5);
+        GameData.SetVehicle(5);
+        Open();
+        Assert.Equal("Limousine 2/2", Shown());
+
+        VehicleScreen.showThisVehicle = 6;
+        Open();
+        Assert.Equal("Tank 1/2", Shown());
+        Assert.True(Active("SpecialWindow/Missiles"));
+        Open();
+        Assert.Equal("Limousine 2/2", Shown());
+
+        SaveEndedTrial(7);
+        VehicleScreen.showThisVehicle = 6;
+        Open();
+        Assert.Equal("Ice Cream Van 2/2", Shown());
+        Assert.True(Active("TrialNote"));
+        Assert.Equal("IceCreamMan(Clone)", Host.FindByPath("ForcedCostumePreview").transform.GetChild(0).name);
+        Tap("Back");
+        Host.Run(0.3f);
+        GameData.Load();
+        Assert.Equal(-1, GameData.GetTrialVehicle());
+        Assert.Equal(5, GameData.GetVehicle());
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void NextAndPrevious_Wrap_AndEachRowKeepsItsPlace()
+    {
+        Open();
+        Assert.Equal("Sedan 1/4", Shown());
+        Tap("Previous");
+        Assert.Equal("Scooter 4/4", Shown());
+        Tap("Next");
+        Tap("Next");
+        Assert.Equal("Hatchback 2/4", Shown());
+
+        Tap("PremiumButton");
+        Assert.Equal("Sports Car 1/2", Shown());
+        Tap("Next");
+        Tap("Next");
+        Tap("Previous");
+        Assert.Equal("Limousine 2/2", Shown());
+        Tap("StandardButton");
+        Assert.Equal("Hatchback 2/4", Shown());
+        Tap("MycarsButton");
+        Assert.Equal("Sedan 1/1", Shown());
+        Tap("PremiumButton");
+        Assert.Equal("Limousine 2/2", Shown());
+    }
+
+    [Fact]
+    public void Use_OnAnOwnedCar_EndsTheRunningTrial()
+    {
+        GameData.SetVehicleUnlocked(5);
+        GameData.ActivateTrial(4);
+        Open();
+        Assert.Equal("Sports Car 1/2", Shown());
+        Assert.False(Active("Use"));
+
+        Tap("MycarsButton");
+        Assert.Equal("Sedan 1/2", Shown());
+        Tap("Next");
+        Tap("Use");
+        Host.Run(0.3f);
+
+        GameData.Load();
+        Assert.Equal(-1, GameData.GetTrialVehicle());
+        Assert.Equal(5, GameData.GetVehicle());
+    }
+
+    [Fact]
+    public void Buy_SaysWhenCoinsAreShort_TheStoreAnswersUnpaid_AndACarNotForSaleHasNoBuy()
+    {
+        GameData.AddCoinsByAd(50);
+        StoreManager.PutUpForSale("hatchback", "$0.99");
+        Open();
+        Tap("Next");
+
+        Tap("Buy");
+        Tap("PurchaseDialog/Coins");
+        Host.Run(3.1f);
+        Assert.Equal("Not enough coins", Text("TransactionStatus/Text"));
+        Assert.Equal(50, GameData.GetTotalCoinCount());
+
+        Tap("Buy");
+        Tap("PurchaseDialog/Store");
+        Assert.Equal("Purchase failed.", Text("TransactionStatus/Text"));
+        Assert.False(GameData.GetVehicleAvailable(1));
+        Assert.True(Host.FindByPath(Screen + "Buy").GetComponent<Button>().interactable);
+
+        Tap("Next");
+        Assert.False(Active("Buy"));
+        Assert.True(Active("AvailabilityNote"));
+    }
+
+    [Fact]
+    public void TrialAd_StartsTheTrialAndGoesBack_ButAnEmptyRewardStartsNone()
+    {
+        Open();
+        Tap("Next");
+        Assert.False(Active("TrialBanner"));
+
+        AdMediation.PutUpRewardedVideo("Trial", 0);
+        Open();
+        Tap("Next");
+        Tap("TrialBanner/Button");
+        Assert.Equal(-1, GameData.GetTrialVehicle());
+        Assert.False(GameManager.muted);
+        Assert.True(Host.FindByPath(Screen + "Next").GetComponent<Button>().interactable);
+
+        AdMediation.PutUpRewardedVideo("Trial", 1);
+        Tap("TrialBanner/Button");
+        Host.Run(0.3f);
+        GameData.Load();
+        Assert.Equal(1, GameData.GetVehicle());
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+    }
+}

@@ -15,7 +15,7 @@ public static partial class Scenes
     };
 
     // The credits as the scene's text holds them, in English; CreditsScreen translates the headings.
-    const string credits = "Created By\nDraranor\n\nProducers\nLead Designer\nLead Programmer\nLead 3D Artist\n" +
+    const string credits = "Created By\n\nProducers\nLead Designer\nLead Programmer\nLead 3D Artist\n" +
         "Programming\n3D Art\nMarketing & Social Media\nAnimation\nAudio\n2D Art & Concept\nMusic";
 
     static partial void BuildRunScreens(GameObject hud);

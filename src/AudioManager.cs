@@ -12,9 +12,7 @@ public class AudioManager : MonoBehaviour
         UI_Button_Back,
         UI_Select,
         UI_WooshIn,
-        PresentAwardMedium,
-        Crash,
-        Pickup
+        PresentAwardMedium
     }
 
     public static AudioManager instance;

@@ -175,12 +175,9 @@ public class Vehicle : MonoBehaviour
         }
         abilityManager.EndAbilities();
 
-        // A replay brings back the effects and sounds of the run it plays.
+        // A replay brings back the effects of the run it plays.
         if (!bGhost)
-        {
             FXManager.instance.CreateFX(FXManager.FXType.Crash, hitPoint, hitRotation);
-            AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Crash);
-        }
 
         if (freeDriver)
             myDriver.Free();
@@ -233,7 +230,6 @@ public class Vehicle : MonoBehaviour
             return;
 
         FXManager.instance.CreateFX(FXManager.FXType.Pickup, pickup.transform.position, Quaternion.identity);
-        AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Pickup);
 
         if (type == (int)PickupManager.PickupType.CrashEffectPickup)
             myDriver.crashEffectArmed = true;

@@ -1,12 +1,6 @@
 // Stands in for MiniJSON (a small JSON library), handed on to System.Text.Json with MiniJSON's data model:
 // objects are Dictionary<string, object>, arrays List<object>, whole numbers long, other numbers double.
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
-using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace MiniJSON
@@ -71,69 +65,7 @@ namespace MiniJSON
 
         public static string Serialize(object obj)
         {
-            using (MemoryStream stream = new MemoryStream())
-            {
-                using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-                {
-                    Write(writer, obj);
-                }
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
-        }
-
-        static void Write(Utf8JsonWriter w, object value)
-        {
-            if (value == null)
-            {
-                w.WriteNullValue();
-            }
-            else if (value is string s)
-            {
-                w.WriteStringValue(s);
-            }
-            else if (value is bool b)
-            {
-                w.WriteBooleanValue(b);
-            }
-            else if (value is IDictionary dict)
-            {
-                w.WriteStartObject();
-                foreach (DictionaryEntry entry in dict)
-                {
-                    w.WritePropertyName(entry.Key.ToString());
-                    Write(w, entry.Value);
-                }
-                w.WriteEndObject();
-            }
-            else if (value is IList list)
-            {
-                w.WriteStartArray();
-                foreach (object item in list)
-                {
-                    Write(w, item);
-                }
-                w.WriteEndArray();
-            }
-            else if (value is char c)
-            {
-                w.WriteStringValue(c.ToString());
-            }
-            else if (value is float f)
-            {
-                w.WriteRawValue(f.ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (value is double d)
-            {
-                w.WriteRawValue(d.ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (value is int || value is uint || value is long || value is sbyte || value is byte || value is short || value is ushort || value is ulong || value is decimal)
-            {
-                w.WriteRawValue(Convert.ToString(value, CultureInfo.InvariantCulture));
-            }
-            else
-            {
-                w.WriteStringValue(value.ToString());
-            }
+            return JsonSerializer.Serialize(obj);
         }
     }
 }

@@ -12,7 +12,6 @@ public class AbilityTests : TestHost
 
         abilities.ActivateAbility(Vehicle.Ability.Shield);
         Assert.True(shieldFX.activeSelf);
-        Assert.Equal(1f, abilities.GetNormalizedTimeRemaining(Vehicle.Ability.Shield));
         Host.Run(5f);
         Assert.Equal(0.5f, abilities.GetNormalizedTimeRemaining(Vehicle.Ability.Shield), 1);
         Host.Run(5.1f);

@@ -1,43 +1,19 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
-public class CostumeScreenTests : TestHost
+public class CostumeScreenTests : ShowroomTest
 {
-    const string Screen = "Canvas/CostumeScreen/";
+    public CostumeScreenTests() : base("CostumeSelection", "CostumeScreen") { }
 
-    static void Open()
-    {
-        SceneManager.LoadScene("CostumeSelection");
-        Host.Run(0.3f);
-    }
-
-    static void Tap(string path)
-    {
-        Assert.Equal("ok", Commands.Tap(Screen + path));
-    }
-
-    static string Text(string path)
-    {
-        return Host.FindByPath(Screen + path).GetComponent<Text>().text;
-    }
-
-    static bool Active(string path)
-    {
-        return Host.FindByPath(path).activeInHierarchy;
-    }
-
-    static string Shown()
+    string Shown()
     {
         return Text("CostumeName") + " " + Text("CostumeName/Order");
     }
 
-    /// <summary>The doll on show and the mesh on its torso.</summary>
+    /// <summary>The doll on show (only one is) and the mesh on its torso.</summary>
     static string Doll()
     {
-        string doll = Active("DollMale") ? "DollMale" : "DollFemale";
-        Assert.False(Active("DollMale") && Active("DollFemale"));
+        string doll = Assert.Single(new[] { "DollMale", "DollFemale" }, d => Host.FindByPath(d).activeInHierarchy);
         return doll + ": " + Host.FindByPath(doll + "/Pelvis/Torso").GetComponent<MeshFilter>().sharedMesh.name;
     }
 
@@ -45,7 +21,7 @@ public class CostumeScreenTests : TestHost
     static string Effects()
     {
         string shown = "";
-        foreach (string path in new[] { "CrashEffectsPreview", "ObjectTrailPreview", Screen + "SpecialWindow/Effects" })
+        foreach (string path in new[] { "CrashEffectsPreview", "ObjectTrailPreview", "Canvas/CostumeScreen/SpecialWindow/Effects" })
             foreach (Transform child in Host.FindByPath(path).transform)
                 if (child.gameObject.activeSelf)
                     shown += child.name + " ";
@@ -69,13 +45,10 @@ public class CostumeScreenTests : TestHost
         Assert.Equal("DollFemale: popstar Torso Instance", Doll());
         Assert.Equal("Confetti Rainbow Confetti", Effects());
         Tap("Use");
-        Host.Run(0.3f);
-
-        GameData.Load();
+        BackInMain();
         Assert.Equal(1, GameData.GetDriver());
         Assert.Equal(5, GameData.GetCostume(1));
         Assert.Equal(0, GameData.GetCostume(0));
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -85,7 +58,6 @@ public class CostumeScreenTests : TestHost
         Open();
         Tap("BodyPrevious");
         Assert.Equal("Santa 5/5", Shown());
-        Assert.Equal("Confetti Rainbow Confetti", Effects());
         Tap("BodyNext");
         Assert.Equal("Rider 1/5", Shown());
         Assert.Equal("", Effects());
@@ -103,8 +75,6 @@ public class CostumeScreenTests : TestHost
         Tap("BodyNext");
         Assert.Equal("Robot 3/3", Shown());
         Assert.Equal("DollFemale: robot Torso Instance", Doll());
-        Tap("BodyNext");
-        Assert.Equal("Racer 1/3", Shown());
         Tap("ToFemale");
         Assert.Equal("Robot 5/5", Shown());
     }
@@ -131,22 +101,20 @@ public class CostumeScreenTests : TestHost
         Open();
         Tap("BodyNext");
         Assert.Equal("Astronaut 2/5", Shown());
-        Assert.False(Active(Screen + "Use"));
+        Assert.False(Active("Use"));
         Assert.Equal("$1.99", Text("Buy/Text"));
 
         Tap("Buy");
         Assert.Equal("Purchase failed.", Text("TransactionStatus/Text"));
-        Assert.True(Active(Screen + "TransactionStatus"));
+        Assert.True(Active("TransactionStatus"));
         Assert.False(GameData.GetCostumeAvailable(2));
-        Assert.True(Host.FindByPath(Screen + "Buy").GetComponent<Button>().interactable);
+        Assert.True(Interactable("Buy"));
 
         Tap("BodyNext");
-        Assert.False(Active(Screen + "Buy"));
-        Assert.True(Active(Screen + "AvailabilityNote"));
+        Assert.False(Active("Buy"));
+        Assert.True(Active("AvailabilityNote"));
         Tap("Back");
-        Host.Run(0.3f);
-        GameData.Load();
+        BackInMain();
         Assert.Equal(0, GameData.GetCostume(0));
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 }

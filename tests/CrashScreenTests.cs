@@ -13,14 +13,14 @@ public class CrashScreenTests : RunScreenTest
         Play.Hit(Car, 10f);
         Assert.Equal(new[] { "CrashScreen" }, Shown());
 
-        Ok(Commands.Tap("HUD/CrashScreen/Screenshot"));
+        Tap("CrashScreen/Screenshot");
         Assert.Equal(new[] { "ScreenshotScreen" }, Shown());
         GameManager.instance.ScreenshotMode();
         Assert.Equal(new[] { "CrashScreen" }, Shown());
 
-        Ok(Commands.Tap("HUD/CrashScreen/EndButton"));
+        Tap("CrashScreen/EndButton");
         Assert.Equal(new[] { "GameOverScreen" }, Shown());
-        Assert.Equal("30", TextAt("GameOverScreen/Distances/Last"));
+        Assert.Equal("30", Text("GameOverScreen/Distances/Last"));
         Assert.False(ButtonAt("CrashScreen/EndButton").interactable);
         // The rider's rest, later, leaves the game over screen alone.
         Host.Run(5f);
@@ -33,10 +33,10 @@ public class CrashScreenTests : RunScreenTest
     {
         Launch();
         StartRun();
-        Ok(Commands.Press("CAMERA"));
+        Press("CAMERA");
         Play.Hit(Car, 10f);
         Assert.Same(Find("CrashScreen/EndButton"), EventSystem.current.currentSelectedGameObject);
-        Ok(Commands.Press("SCREENSHOT"));
+        Press("SCREENSHOT");
         Assert.Equal(new[] { "ScreenshotScreen" }, Shown());
         GameManager.instance.ScreenshotMode();
 

@@ -36,13 +36,13 @@ public class CreditsTests : MenuTest
         Assert.Contains("\nArt 3D\n", translated);
         Assert.EndsWith("\nMusique", translated);
 
-        Ok(Commands.Tap("HUD/CreditsScreen/Back"));
+        Tap("CreditsScreen/Back");
         Assert.Equal(HUDManager.Screen.Settings, HUDManager.instance.GetCurrentScreen());
 
         HUDManager.instance.GoToScreen(HUDManager.Screen.Credits);
         Host.Step();
         Assert.Equal(translated, credits.text);
-        Ok(Commands.Press("BACK"));
+        Press("BACK");
         Assert.Equal(HUDManager.Screen.Settings, HUDManager.instance.GetCurrentScreen());
         Assert.Equal(HUDManager.Screen.Credits, HUDManager.instance.GetLastScreen());
     }

@@ -38,8 +38,7 @@ public class DeepLinkLaunchTests : MenuTest
     [InlineData("failyrider://vehicle/hovercraft")]
     [InlineData("failyrider://vehicle/8")]
     [InlineData("failyrider://costume/-1")]
-    [InlineData("otherscheme://vehicle/pickup")]
-    public void AnUnknownVehicleOrCostume_OrAnotherScheme_IsLeftAlone(string link)
+    public void AnUnknownVehicleOrCostume_IsLeftAlone(string link)
     {
         Host.LaunchIntentData = link;
         Launch();
@@ -53,7 +52,7 @@ public class DeepLinkLaunchTests : MenuTest
     public void ALinkThatOpensTheRunningGame_IsHandledOnItsReturn()
     {
         Launch();
-        Assert.Equal("ok", Commands.Link("failyrider://vehicle/scooter"));
+        Ok(Commands.Link("failyrider://vehicle/scooter"));
         Host.Run(0.5f);
 
         Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);

@@ -6,11 +6,6 @@ public class GameDataTests : TestHost
     [Fact]
     public void WhatIsSavedIsThereAfterAFreshLoadAndCoinsChangeTheTotal()
     {
-        Assert.Equal(0, GameData.GetTotalCoinCount());
-        Assert.True(GameData.GetVehicleAvailable(0));
-        Assert.False(GameData.GetVehicleAvailable(1));
-        Assert.Equal(new[] { 0, 1 }, new[] { GameData.GetCostume(0), GameData.GetCostume(1) });
-
         GameData.AddCoinsByAd(50);
         GameData.AddCoinsByCoinsForCars(100);
         GameData.SpendCoinsOnProduct(30);

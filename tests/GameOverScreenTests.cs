@@ -20,16 +20,16 @@ public class GameOverScreenTests : RunScreenTest
         EndRun();
 
         Assert.Equal(new[] { "GameOverScreen" }, Shown());
-        Assert.Equal("123", TextAt("GameOverScreen/Distances/Last"));
-        Assert.Equal("BEST: 123m", TextAt("GameOverScreen/Distances/Best"));
+        Assert.Equal("123", Text("GameOverScreen/Distances/Last"));
+        Assert.Equal("BEST: 123m", Text("GameOverScreen/Distances/Best"));
         Assert.True(Find("GameOverScreen/Distances/BestDistanceReward").activeSelf);
-        Ok(Commands.Tap("HUD/GameOverScreen/Settings"));
+        Tap("GameOverScreen/Settings");
         Assert.Equal(new[] { "SettingsScreen" }, Shown());
         HUDManager.instance.GoToScreen(HUDManager.Screen.GameOver);
         Assert.False(Find("GameOverScreen/Distances/BestDistanceReward").activeSelf);
         Assert.Single(Host.Log, line => line == "Analytics: GameOver 123 False");
 
-        Ok(Commands.Tap("HUD/GameOverScreen/BottomRowButtons/RestartButton"));
+        Tap("GameOverScreen/BottomRowButtons/RestartButton");
         Host.Run(0.5f);
         Assert.Equal(new[] { "GameScreen" }, Shown());
         Assert.True(GameManager.gameStarted);
@@ -50,7 +50,7 @@ public class GameOverScreenTests : RunScreenTest
         Assert.True(Find("GameOverScreen/BannerSlot_01/Root/PrizeBanner/RewardReady").activeSelf);
         Assert.False(Find("GameOverScreen/BannerSlot_01/Root/PrizeBanner/NextReward").activeSelf);
         Assert.Equal("CoinBanner", SlotBanner(2));
-        Assert.Equal("40", TextAt("GameOverScreen/BannerSlot_02/Root/CoinBanner/Ready/Coin/Text"));
+        Assert.Equal("40", Text("GameOverScreen/BannerSlot_02/Root/CoinBanner/Ready/Coin/Text"));
         Assert.Contains(SlotBanner(3), rotation);
         foreach (string banner in rotation.Where(b => b != SlotBanner(3)).Append("PlayFailyRider"))
             Assert.False(Find("GameOverScreen/" + banner).activeSelf);
@@ -73,15 +73,15 @@ public class GameOverScreenTests : RunScreenTest
         Launch();
         StartRun();
         EndRun();
-        string banner = Commands.PathOf(Find("GameOverScreen").transform.Find(SlotBanner(1) == "CoinBanner" ? "BannerSlot_01/Root/CoinBanner" : "BannerSlot_02/Root/CoinBanner"));
+        string banner = "GameOverScreen/BannerSlot_0" + (SlotBanner(1) == "CoinBanner" ? 1 : 2) + "/Root/CoinBanner";
 
-        Ok(Commands.Tap(banner));
+        Tap(banner);
         Assert.Equal(100, GameData.GetTotalCoinCount());
         GameData.Load();
         Assert.Equal(100, GameData.GetTotalCoinCount());
-        Assert.False(Find("GameOverScreen/" + banner.Substring(banner.IndexOf("BannerSlot")) + "/Ready").activeSelf);
-        Assert.True(Find("GameOverScreen/" + banner.Substring(banner.IndexOf("BannerSlot")) + "/Reward").activeSelf);
-        Assert.Equal("not interactable: " + banner, Commands.Tap(banner));
+        Assert.False(Find(banner + "/Ready").activeSelf);
+        Assert.True(Find(banner + "/Reward").activeSelf);
+        Assert.Equal("not interactable: HUD/" + banner, Commands.Tap("HUD/" + banner));
         Assert.Equal(10, Play.Count("Coin(Clone)"));
         Host.Run(1.2f);
         Assert.Equal(0, Play.Count("Coin(Clone)"));
@@ -96,7 +96,7 @@ public class GameOverScreenTests : RunScreenTest
         Launch();
         StartRun();
         EndRun();
-        Ok(Commands.Tap("HUD/GameOverScreen/" + button));
+        Tap("GameOverScreen/" + button);
         Host.Run(0.5f);
 
         Assert.Equal(scene, SceneManager.GetActiveScene().name);
@@ -111,11 +111,11 @@ public class GameOverScreenTests : RunScreenTest
         StartRun();
         EndRun();
         AdMediation.PutUpRewardedVideo("Credits", 40);
-        Ok(Commands.Tap("HUD/GameOverScreen/BottomRowButtons/RestartButton"));
+        Tap("GameOverScreen/BottomRowButtons/RestartButton");
         Assert.Equal(new[] { "VehicleTrialScreen" }, Shown());
-        Assert.Contains(VehicleInfoSet.instance.data, v => v.label == TextAt("VehicleTrialScreen/Name") && !GameData.GetVehicleAvailable(v.index));
+        Assert.Contains(VehicleInfoSet.instance.data, v => v.label == Text("VehicleTrialScreen/Name") && !GameData.GetVehicleAvailable(v.index));
 
-        Ok(Commands.Tap("HUD/VehicleTrialScreen/NoThanks"));
+        Tap("VehicleTrialScreen/NoThanks");
         Host.Run(0.5f);
         Assert.Equal(new[] { "GameScreen" }, Shown());
     }
@@ -129,7 +129,7 @@ public class GameOverScreenTests : RunScreenTest
         StartRun();
         Drive(40f);
         EndRun();
-        Ok(Commands.Tap("HUD/GameOverScreen/" + button));
+        Tap("GameOverScreen/" + button);
         Host.Run(0.5f);
 
         Assert.Equal(new[] { "GameScreen" }, Shown());
@@ -154,12 +154,12 @@ public class GameOverScreenTests : RunScreenTest
 
         AdMediation.PutUpRewardedVideo("Credits", 40);
         float distance = RunUntilReviveOffered();
-        Assert.Equal("Watch a video to carry on from where you crashed?", TextAt("GameOverScreen/ReviveDialog/Dialog/Text"));
-        Assert.Equal("Sure!", TextAt("GameOverScreen/ReviveDialog/Dialog/Confirm/Text"));
-        Assert.Equal("Cancel", TextAt("GameOverScreen/ReviveDialog/Dialog/Dismiss/Text"));
+        Assert.Equal("Watch a video to carry on from where you crashed?", Text("GameOverScreen/ReviveDialog/Dialog/Text"));
+        Assert.Equal("Sure!", Text("GameOverScreen/ReviveDialog/Dialog/Confirm/Text"));
+        Assert.Equal("Cancel", Text("GameOverScreen/ReviveDialog/Dialog/Dismiss/Text"));
         Assert.Equal(new[] { false, false, false }, SlotsShown());
 
-        Ok(Commands.Tap("HUD/GameOverScreen/ReviveDialog/Dialog/Confirm"));
+        Tap("GameOverScreen/ReviveDialog/Dialog/Confirm");
         Host.Run(0.5f);
         Assert.Equal(new[] { "GameScreen" }, Shown());
         Assert.Equal(distance, GameData.travelledDistance);
@@ -189,7 +189,7 @@ public class GameOverScreenTests : RunScreenTest
         int signIns = 0;
         Action<bool> count = signedIn => signIns++;
         GameCenter_GPGSManager.SignedInEvent += count;
-        Ok(Commands.Tap("HUD/GameOverScreen/Leaderboard"));
+        Tap("GameOverScreen/Leaderboard");
         GameCenter_GPGSManager.SignedInEvent -= count;
         Assert.Equal(1, signIns);
         Assert.True(Find("GameOverScreen/Leaderboard/GPGSignIn").activeSelf);

@@ -46,9 +46,9 @@ public abstract class RunScreenTest : MenuTest
     /// <summary>Restart from the game over screen, turning down a trial offer on the way.</summary>
     protected static void Restart()
     {
-        Ok(Commands.Tap("HUD/GameOverScreen/BottomRowButtons/RestartButton"));
+        Tap("GameOverScreen/BottomRowButtons/RestartButton");
         if (Find("VehicleTrialScreen").activeSelf)
-            Ok(Commands.Tap("HUD/VehicleTrialScreen/NoThanks"));
+            Tap("VehicleTrialScreen/NoThanks");
         Host.Run(0.5f);
     }
 
@@ -60,15 +60,10 @@ public abstract class RunScreenTest : MenuTest
             Drive(20f);
             EndRun();
             if (Find("GameOverScreen/ReviveDialog").activeSelf)
-                return float.Parse(TextAt("GameOverScreen/Distances/Last"));
+                return float.Parse(Text("GameOverScreen/Distances/Last"));
             Restart();
         }
         throw new Xunit.Sdk.XunitException("no revive offered in 40 runs");
-    }
-
-    protected static string TextAt(string path)
-    {
-        return Find(path).GetComponent<Text>().text;
     }
 
     protected static Button ButtonAt(string path)
@@ -96,15 +91,15 @@ public class GameScreenTests : RunScreenTest
 
         Car.abilityManager.ActivateAbility(Vehicle.Ability.Shield);
         Assert.Equal("Shield", Slot(2));
-        Assert.Equal("SHIELD!", TextAt("GameScreen/Root/PickupName/Text"));
+        Assert.Equal("SHIELD!", Text("GameScreen/Root/PickupName/Text"));
         Host.Run(5f);
         Assert.Equal(0.5f, Find("GameScreen/Root/ItemSlot_02/Shield/Image").GetComponent<Image>().fillAmount, 2);
 
         var events = Play.RecordAbilityEvents();
-        Ok(Commands.Tap("HUD/GameScreen/Root/ItemSlot_01/LMG/Icon"));
+        Tap("GameScreen/Root/ItemSlot_01/LMG/Icon");
         Assert.Equal(new[] { "Shield", "LMG" }, new[] { Slot(1), Slot(2) });
-        Assert.Equal("MACHINE GUN!", TextAt("GameScreen/Root/PickupName/Text"));
-        Ok(Commands.Tap("HUD/GameScreen/Root/ItemSlot_02/LMG/Icon"));
+        Assert.Equal("MACHINE GUN!", Text("GameScreen/Root/PickupName/Text"));
+        Tap("GameScreen/Root/ItemSlot_02/LMG/Icon");
         Assert.Equal(new[] { "stored LMG off", "LMG on" }, events);
 
         // The shield runs out first: the machine gun closes up to the first slot.
@@ -118,7 +113,7 @@ public class GameScreenTests : RunScreenTest
         Car.abilityManager.ActivateAbility(Vehicle.Ability.Armor);
         Host.Run(0.3f);
         Assert.Null(Slot(1));
-        Assert.Equal("ARMOR!", TextAt("GameScreen/Root/PickupName/Text"));
+        Assert.Equal("ARMOR!", Text("GameScreen/Root/PickupName/Text"));
         Assert.Equal(new[] { true, true, false }, ArmourShown());
         Assert.Equal(1f, Find("GameScreen/Root/ArmorDisplay/1").GetComponent<Image>().color.a);
         // Two of three icons 40 apart: the row moves half a gap to stay centred.
@@ -130,30 +125,25 @@ public class GameScreenTests : RunScreenTest
     {
         Launch();
         StartRun();
-        Ok(Commands.Tap("HUD/GameScreen/Root/Camera"));
+        Tap("GameScreen/Root/Camera");
         Assert.Equal("CockpitView", Find("GameScreen/Root/Camera/Image").GetComponent<Image>().sprite.name);
         Assert.Equal(1, PlayerPrefs.GetInt("CockpitView"));
-        Ok(Commands.Tap("HUD/GameScreen/Pause"));
+        Tap("GameScreen/Pause");
         Assert.Equal(new[] { "PauseScreen" }, Shown());
         GameManager.instance.Pause();
-        Ok(Commands.Tap("HUD/GameScreen/Root/Screenshot"));
+        Tap("GameScreen/Root/Screenshot");
         Assert.Equal(new[] { "ScreenshotScreen" }, Shown());
         GameManager.instance.ScreenshotMode();
 
-        Ok(Commands.Press("CAMERA"));
+        Press("CAMERA");
         Assert.Equal("ChaseView", Find("GameScreen/Root/Camera/Image").GetComponent<Image>().sprite.name);
         Assert.False(Find("GameScreen/Pause").activeSelf);
         Assert.False(Find("GameScreen/Root/Camera").activeSelf);
         Assert.False(Find("GameScreen/Root/Screenshot").activeSelf);
-        foreach (string button in new[] { "BACK", "MENU" })
-        {
-            Ok(Commands.Press(button));
-            Assert.Equal(new[] { "PauseScreen" }, Shown());
-            GameManager.instance.Pause();
-        }
-        Ok(Commands.Press("SCREENSHOT"));
-        Assert.Equal(new[] { "ScreenshotScreen" }, Shown());
-        GameManager.instance.ScreenshotMode();
+        // MENU and SCREENSHOT take the same lines in HudTests.
+        Press("BACK");
+        Assert.Equal(new[] { "PauseScreen" }, Shown());
+        GameManager.instance.Pause();
 
         // A touch brings the buttons back.
         Ok(Commands.Click("100 100"));
@@ -168,17 +158,17 @@ public class GameScreenTests : RunScreenTest
         Car.abilityManager.SetAdDuration(Vehicle.Ability.Missiles, 6);
         Car.abilityManager.SetAdDuration(Vehicle.Ability.Hourglass, 6);
         StartRun();
-        Ok(Commands.Press("ACTION"));
+        Press("ACTION");
         Assert.True(Car.abilityManager.HasStoredAbility((int)Vehicle.Ability.Missiles));
 
         Drive(10f);
-        Ok(Commands.Press("ACTION"));
+        Press("ACTION");
         Assert.False(Car.abilityManager.HasStoredAbility((int)Vehicle.Ability.Missiles));
         Assert.False(Car.abilityManager.HasStoredAbility((int)Vehicle.Ability.Hourglass));
         Assert.Equal(new[] { "Missile", "Hourglass" }, new[] { Slot(1), Slot(2) });
         Assert.Equal(new[] { "GameScreen" }, Shown());
 
-        Ok(Commands.Press("ACTION"));
+        Press("ACTION");
         Assert.Equal(new[] { "PauseScreen" }, Shown());
     }
 

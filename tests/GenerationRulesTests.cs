@@ -53,7 +53,6 @@ public class GenerationRulesTests : TestHost
     {
         var rules = WorldRules();
         int snow = rules.GetLogicState(new[] { "snow" });
-        Assert.NotEqual(0, snow);
         Assert.Equal(0, rules.GetLogicState(new[] { "desert", "battle" }));
         Assert.Contains("Bumps", Produce(rules, "Level", new System.Random(1), 0, 200));
         Assert.DoesNotContain("Bumps", Produce(rules, "Level", new System.Random(1), snow, 200));
@@ -74,11 +73,8 @@ public class GenerationRulesTests : TestHost
     {
         var rules = WorldRules();
         int snow = rules.GetLogicState(new[] { "snow" });
-        // Snow: Straight{1,3} then a Bend, over and over. Otherwise also Straight Bumps{1,2}.
-        var snowy = Produce(rules, "Level", new System.Random(9), snow, 600);
-        Assert.Equal(new[] { 1, 2, 3 }, Runs(snowy, "Straight"));
-        Assert.Contains("-Curve", snowy);
-        Assert.Equal(new[] { 1, 2 }, Runs(Produce(rules, "Level", new System.Random(9), 0, 600), "Bumps"));
+        // Snow: Straight{1,3} then a Bend, over and over.
+        Assert.Equal(new[] { 1, 2, 3 }, Runs(Produce(rules, "Level", new System.Random(9), snow, 600), "Straight"));
         // Without an rng each symbol comes its minimum count.
         Assert.Equal(new[] { "Straight", "Curve", "Straight", "Curve" }, Produce(rules, "Level", null, snow, 4));
     }

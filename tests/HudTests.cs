@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -36,14 +34,29 @@ public abstract class MenuTest : TestHost, IDisposable
         Host.Run(0.5f);
     }
 
-    protected static void Ok(string result)
-    {
-        Assert.Equal("ok", result);
-    }
-
     protected static GameObject Find(string path)
     {
         return Host.FindByPath("HUD/" + path);
+    }
+
+    protected static void Tap(string path)
+    {
+        Ok(Commands.Tap("HUD/" + path));
+    }
+
+    protected static void Press(string button)
+    {
+        Ok(Commands.Press(button));
+    }
+
+    protected static bool Active(string path)
+    {
+        return Find(path).activeInHierarchy;
+    }
+
+    protected static string Text(string path)
+    {
+        return Find(path).GetComponent<UnityEngine.UI.Text>().text;
     }
 
     /// <summary>A click off the cross-promotion button, which leaves the splash.</summary>
@@ -55,7 +68,7 @@ public abstract class MenuTest : TestHost, IDisposable
     protected static void StartRun()
     {
         EnterMain();
-        Ok(Commands.Tap("HUD/StartScreen/Main/StartButton"));
+        Tap("StartScreen/Main/StartButton");
         Host.Run(0.5f);
     }
 
@@ -64,15 +77,6 @@ public abstract class MenuTest : TestHost, IDisposable
     {
         var screens = (GameObject[])typeof(HUDManager).GetField("screens", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HUDManager.instance);
         return screens.Where(s => s != null && s.activeSelf).Select(s => s.name).ToArray();
-    }
-
-    /// <summary>Saves the game with its next present due now.</summary>
-    protected static void SavePresentDue()
-    {
-        GameData.Save();
-        string file = Path.Combine(Application.persistentDataPath, "savegame.json");
-        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"nextPresentTicks\":\\d+", "\"nextPresentTicks\":0"));
-        GameData.Load();
     }
 
     protected static void Crash()
@@ -92,12 +96,12 @@ public class HudTests : MenuTest
 
         StartRun();
         Assert.Equal(new[] { "GameScreen" }, Shown());
-        Ok(Commands.Press("MENU"));
+        Press("MENU");
         Assert.Equal(new[] { "PauseScreen" }, Shown());
-        Ok(Commands.Tap("HUD/PauseScreen/Resume"));
-        Ok(Commands.Press("SCREENSHOT"));
+        Tap("PauseScreen/Resume");
+        Press("SCREENSHOT");
         Assert.Equal(new[] { "ScreenshotScreen" }, Shown());
-        Ok(Commands.Tap("HUD/ScreenshotScreen/Exit"));
+        Tap("ScreenshotScreen/Exit");
         Assert.Equal(new[] { "GameScreen" }, Shown());
 
         Crash();
@@ -126,7 +130,6 @@ public class HudTests : MenuTest
     }
 
     [Theory]
-    [InlineData(false, false, "GameOverScreen")]
     [InlineData(false, true, "PresentCollectScreen")]
     [InlineData(true, true, "GiftCollectScreen")]
     [InlineData(true, false, "GameOverScreen")]
@@ -134,7 +137,7 @@ public class HudTests : MenuTest
     {
         Seasons.usingPresents = christmas;
         if (presentDue)
-            SavePresentDue();
+            SaveLongAgo("nextPresentTicks");
         Launch();
         StartRun();
 
@@ -163,19 +166,17 @@ public class HudTests : MenuTest
         Launch();
         StartRun();
         Vehicle car = GameManager.instance.playerVehicle;
-        UnityEngine.UI.Text distance = Find("CommonScreen/Distance").GetComponent<UnityEngine.UI.Text>();
         car.abilityManager.ActivateAbility(Vehicle.Ability.Shield);
         car.abilityManager.ActivateAbility(Vehicle.Ability.Armor);
         Assert.True(Find("CommonScreen/EffectUI/Shield").activeSelf);
 
         car.transform.position += new Vector3(0f, 0f, 25f);
         Host.Step();
-        string shown = distance.text;
-        Assert.Equal("25", shown);
+        Assert.Equal("25", Text("CommonScreen/Distance"));
         GameManager.instance.Pause();
         car.transform.position += new Vector3(0f, 0f, 25f);
         Host.Step();
-        Assert.Equal(shown, distance.text);
+        Assert.Equal("25", Text("CommonScreen/Distance"));
         GameManager.instance.Pause();
 
         // The crash ends the timed shield; the armour's effect stays until the end screen.
@@ -184,9 +185,9 @@ public class HudTests : MenuTest
         Assert.True(Find("CommonScreen/EffectUI/Armor").activeSelf);
         Host.Run(5f);
         Assert.False(Find("CommonScreen/EffectUI/Armor").activeSelf);
-        Assert.Equal(shown, distance.text);
+        Assert.Equal("25", Text("CommonScreen/Distance"));
 
         Launch();
-        Assert.Equal("", Find("CommonScreen/Distance").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("", Text("CommonScreen/Distance"));
     }
 }

@@ -28,7 +28,7 @@ public class LeaderboardTests : TestHost
 
         list.Fill(new[] { new ReplayMetaData("Ann", 1234.4f, 1), new ReplayMetaData("Bob", 987.6f, 2) });
         list.Fill(new[] { new ReplayMetaData("Cy", 5f, 1), new ReplayMetaData("Di", 4f, 2), new ReplayMetaData("Ed", 3f, 3) });
-        Assert.Equal("ok", Commands.Tap("Menus/Leaderboards/Boards/Leaderboard(Clone)/Header"));
+        Ok(Commands.Tap("Menus/Leaderboards/Boards/Leaderboard(Clone)/Header"));
 
         Transform entries = board.transform.Find("EntriesScrollview/Viewport/Entries");
         Assert.Equal(new[] { "1 Ann 1234", "2 Bob 988" }, entries.Cast<Transform>().Where(e => e.gameObject.activeSelf).Select(Row));

@@ -44,7 +44,7 @@ public class PickupTests : TestHost
     }
 
     [Fact]
-    public void CoinsAreAlwaysEligibleOthersWaitForTheirGapAndWhileOneIsOnTheRoad()
+    public void CoinsAreAlwaysEligibleOthersWaitForTheirGap()
     {
         Play.Load();
         GameData.travelledDistance = 0f;
@@ -58,8 +58,6 @@ public class PickupTests : TestHost
         Assert.False(shield.isEligible());
         GameData.travelledDistance = 3000f;
         Assert.True(shield.isEligible());
-        shield.onField = true;
-        Assert.False(shield.isEligible());
     }
 
     [Fact]

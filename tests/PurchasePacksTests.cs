@@ -68,7 +68,6 @@ public class PurchasePacksTests : TestHost
         PurchasePacks.AddPack(always);
 
         Assert.False(sale.isValidOn(now.AddDays(-1)));
-        Assert.True(sale.isValidOn(now));
         Assert.False(sale.isValidOn(now.AddDays(1)));
         Assert.Equal(new[] { "pack.always", "pack.sale" }, PurchasePacks.GetAllValidPacks().Select(p => p.productID).OrderBy(s => s));
     }

@@ -1,23 +1,18 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class SmallBehaviourTests : TestHost
 {
-    static void AssertColour(float r, float g, Color c)
-    {
-        Assert.Equal(r, c.r, 3);
-        Assert.Equal(g, c.g, 3);
-        Assert.Equal(0f, c.b, 3);
-    }
-
     [Fact]
     public void TimeControlButtons_SetTheTimeScale_AndReleaseWhenDisabledWhileHeld()
     {
-        SceneBuilder.Build("Hud/Slow : TimeControlButton\nHud/Fast : TimeControlButton\nHud/Fast.TimeControlButton.direction = Fast\nHud : TimeScaleController");
-        GameObject slow = Host.FindByPath("Hud/Slow"), fast = Host.FindByPath("Hud/Fast");
+        SceneManager.LoadScene(1);
+        HUDManager.instance.GoToScreen(HUDManager.Screen.Crashed);
+        GameObject slow = Host.FindByPath("HUD/CrashScreen/Slow"), fast = Host.FindByPath("HUD/CrashScreen/Fast");
         var pointer = new PointerEventData(null);
         var scales = new List<float>();
 
@@ -39,12 +34,9 @@ public class SmallBehaviourTests : TestHost
         Image image = SceneBuilder.Build("Badge : Image ImageColourCycle").GetComponent<Image>();
         Time.timeScale = 0f;
 
-        Host.Step(0.25f);
-        AssertColour(0.75f, 0.25f, image.color);
-        Host.Step(1.25f);
-        AssertColour(0.5f, 0.5f, image.color);
-        Host.Step(0.5f);
-        AssertColour(1f, 0f, image.color);
+        // 1.75 s into a cycle of 1 s each way: a quarter of the way back from green to red.
+        Host.Step(1.75f);
+        Assert.Equal(new Color(0.75f, 0.25f, 0f), image.color);
     }
 
     [Fact]

@@ -8,16 +8,6 @@ public class StartScreenTests : MenuTest
 {
     const string Main = "StartScreen/Main/";
 
-    static bool Active(string path)
-    {
-        return Find(path).activeInHierarchy;
-    }
-
-    static string Text(string path)
-    {
-        return Find(path).GetComponent<Text>().text;
-    }
-
     public override void Dispose()
     {
         base.Dispose();
@@ -35,13 +25,13 @@ public class StartScreenTests : MenuTest
         Assert.False(Active("StartScreen/Splash"));
         Assert.Equal("Countryside", Text(Main + "ThemeName/Text"));
 
-        Ok(Commands.Tap("HUD/" + Main + "ThemeButton"));
+        Tap(Main + "ThemeButton");
         Button[] themes = Find(Main + "ThemeMenu").GetComponentsInChildren<Button>();
         Assert.Equal(5, themes.Length);
         Assert.Equal(new Vector2(600f, 128f), ((RectTransform)Find(Main + "ThemeMenu/Background").transform).sizeDelta);
         Assert.Equal(ThemeInfoSet.instance.data[3].themeIconBGColor, themes[3].transform.parent.GetComponent<Image>().color);
         Assert.NotEqual(themes[0].transform.parent.GetComponent<Image>().color, themes[3].transform.parent.GetComponent<Image>().color);
-        Ok(Commands.Tap("HUD/" + Main + "ThemeMenu/Theme2/Button"));
+        Tap(Main + "ThemeMenu/Theme2/Button");
         Host.Run(1f);
 
         Assert.Equal(2, PlayerPrefs.GetInt("ThemeIndex"));
@@ -49,7 +39,7 @@ public class StartScreenTests : MenuTest
         Assert.True(Active(Main + "StartButton"));
         Assert.Equal("Winter", Text(Main + "ThemeName/Text"));
 
-        Ok(Commands.Tap("HUD/" + Main + "StartButton"));
+        Tap(Main + "StartButton");
         Assert.Equal(HUDManager.Screen.Start, HUDManager.instance.GetCurrentScreen());
         Host.Run(0.5f);
         Assert.Equal(HUDManager.Screen.Game, HUDManager.instance.GetCurrentScreen());
@@ -65,15 +55,15 @@ public class StartScreenTests : MenuTest
         EnterMain();
         GameManager manager = GameManager.instance;
 
-        Ok(Commands.Tap("HUD/" + Main + "ThemeButton"));
-        Ok(Commands.Tap("HUD/" + Main + "ThemeMenu/Theme1/Button"));
+        Tap(Main + "ThemeButton");
+        Tap(Main + "ThemeMenu/Theme1/Button");
         Host.Run(1f);
         Assert.Same(manager, GameManager.instance);
         Assert.False(Active(Main + "ThemeMenu"));
 
         // Random, chosen over a theme: a restart that draws one of the themes.
-        Ok(Commands.Tap("HUD/" + Main + "ThemeButton"));
-        Ok(Commands.Tap("HUD/" + Main + "ThemeMenu/Random/Button"));
+        Tap(Main + "ThemeButton");
+        Tap(Main + "ThemeMenu/Random/Button");
         Host.Run(1f);
         Assert.NotSame(manager, GameManager.instance);
         Assert.Equal(-1, PlayerPrefs.GetInt("ThemeIndex"));
@@ -89,7 +79,7 @@ public class StartScreenTests : MenuTest
         Launch();
         EnterMain();
 
-        Ok(Commands.Tap("HUD/" + Main + button));
+        Tap(Main + button);
         Assert.Equal("not interactable: HUD/" + Main + "StartButton", Commands.Tap("HUD/" + Main + "StartButton"));
         Host.Run(0.5f);
 
@@ -113,7 +103,7 @@ public class StartScreenTests : MenuTest
         string banner = Assert.Single(Banners());
         Vehicle.Ability ability = banner == "LMGAdBanner" ? Vehicle.Ability.LMG : Vehicle.Ability.Shield;
         Assert.True(Active(Main + "BannerSlot/Root/" + banner + "/Ready"));
-        Ok(Commands.Tap("HUD/" + Main + "BannerSlot/Root/" + banner));
+        Tap(Main + "BannerSlot/Root/" + banner);
 
         Assert.True(GameManager.instance.playerVehicle.abilityManager.IsAdReady(ability));
         Assert.True(Active(Main + "BannerSlot/Root/" + banner + "/Reward"));
@@ -133,7 +123,7 @@ public class StartScreenTests : MenuTest
         Launch();
         Assert.Equal("Next present in 5h 59m", Text("StartScreen/Splash/Present/Text"));
 
-        SavePresentDue();
+        SaveLongAgo("nextPresentTicks");
         Launch();
         Assert.Equal("READY!", Text("StartScreen/Splash/Present/Text"));
     }
@@ -147,11 +137,11 @@ public class StartScreenTests : MenuTest
         notice.Show("Hello");
         Assert.Equal("Hello", Text(Main + "NotificationDialog/Dialog/Text"));
 
-        Ok(Commands.Press("BACK"));
+        Press("BACK");
         Assert.False(notice.gameObject.activeSelf);
         Assert.Empty(AndroidBridge.startedIntents);
 
-        Ok(Commands.Press("BACK"));
+        Press("BACK");
         AndroidBridge.Intent home = Assert.Single(AndroidBridge.startedIntents);
         Assert.Equal("android.intent.action.MAIN", home.action);
         Assert.Equal(new[] { "android.intent.category.HOME" }, home.categories);
@@ -166,14 +156,14 @@ public class StartScreenTests : MenuTest
         Launch();
         Assert.Equal("Other Game", Text("StartScreen/Splash/XPromoButton/Text"));
 
-        Ok(Commands.Tap("HUD/StartScreen/Splash/XPromoButton"));
+        Tap("StartScreen/Splash/XPromoButton");
         Assert.Equal("Check out Other Game by Studio!", Text("YesNoDialog/Dialog/Text"));
-        Ok(Commands.Tap("HUD/YesNoDialog/Dialog/Dismiss"));
+        Tap("YesNoDialog/Dialog/Dismiss");
         Assert.Null(Host.LastOpenedUrl);
         Assert.False(Active("YesNoDialog"));
 
-        Ok(Commands.Tap("HUD/StartScreen/Splash/XPromoButton"));
-        Ok(Commands.Tap("HUD/YesNoDialog/Dialog/Confirm"));
+        Tap("StartScreen/Splash/XPromoButton");
+        Tap("YesNoDialog/Dialog/Confirm");
         Assert.Equal("http://127.0.0.1/other", Host.LastOpenedUrl);
         Assert.True(Active("StartScreen/Splash"));
     }

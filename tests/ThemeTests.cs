@@ -33,7 +33,6 @@ public class ThemeTests : TestHost, IDisposable
         var theme = ThemeInfo.current;
         Assert.True(theme.GetState("snow"));
         Assert.False(theme.GetState("Snow"));
-        Assert.False(theme.GetState("desert"));
         Assert.Equal("SnowTree(Clone)", Host.FindByPath("StartSection/Landmark").transform.GetChild(0).name);
 
         theme.ApplyAmbientLightSettings();

@@ -14,10 +14,10 @@ public class TimedDialogTests : RunScreenTest
         RunUntilReviveOffered();
 
         // Offered for ten seconds, about half a second ago.
-        Assert.Equal("10", TextAt("GameOverScreen/ReviveDialog/Dialog/Timer/Text"));
+        Assert.Equal("10", Text("GameOverScreen/ReviveDialog/Dialog/Timer/Text"));
         Assert.InRange(Find("GameOverScreen/ReviveDialog/Dialog/Timer").GetComponent<Image>().fillAmount, 0.9f, 1f);
         Host.Run(3f);
-        Assert.Equal("7", TextAt("GameOverScreen/ReviveDialog/Dialog/Timer/Text"));
+        Assert.Equal("7", Text("GameOverScreen/ReviveDialog/Dialog/Timer/Text"));
         Assert.InRange(Find("GameOverScreen/ReviveDialog/Dialog/Timer").GetComponent<Image>().fillAmount, 0.6f, 0.7f);
 
         Host.Run(6.6f);
@@ -39,7 +39,7 @@ public class TimedDialogTests : RunScreenTest
         var dialog = new TimedYesNoDialog(Find("GameOverScreen/ReviveDialog").transform);
         string answers = "";
         dialog.Activate("Go on?", "Yes", "No", () => answers += "yes", () => answers += "no");
-        Assert.Equal("No", TextAt("GameOverScreen/ReviveDialog/Dialog/Dismiss/Text"));
+        Assert.Equal("No", Text("GameOverScreen/ReviveDialog/Dialog/Dismiss/Text"));
         Host.Run(20f);
         Assert.True(Find("GameOverScreen/ReviveDialog").activeSelf);
 

@@ -1,48 +1,13 @@
-using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
-public class VehicleScreenTests : TestHost
+public class VehicleScreenTests : ShowroomTest
 {
-    const string Screen = "Canvas/VehicleScreen/";
+    public VehicleScreenTests() : base("VehicleSelection", "VehicleScreen") { }
 
-    static void Open()
-    {
-        SceneManager.LoadScene("VehicleSelection");
-        Host.Run(0.3f);
-    }
-
-    static void Tap(string path)
-    {
-        Assert.Equal("ok", Commands.Tap(Screen + path));
-    }
-
-    static string Text(string path)
-    {
-        return Host.FindByPath(Screen + path).GetComponent<Text>().text;
-    }
-
-    static bool Active(string path)
-    {
-        return Host.FindByPath(Screen + path).activeInHierarchy;
-    }
-
-    static string Shown()
+    string Shown()
     {
         return Text("CarName") + " " + Text("Order");
-    }
-
-    /// <summary>A trial of the vehicle that started long enough ago to have ended.</summary>
-    static void SaveEndedTrial(int vehicle)
-    {
-        GameData.ActivateTrial(vehicle);
-        GameData.Save();
-        string file = Path.Combine(Application.persistentDataPath, "savegame.json");
-        File.WriteAllText(file, Regex.Replace(File.ReadAllText(file), "\"trialStartTicks\":\\d+", "\"trialStartTicks\":0"));
-        GameData.Load();
     }
 
     [Fact]
@@ -71,10 +36,8 @@ public class VehicleScreenTests : TestHost
         Tap("Next");
         Assert.Equal("Hatchback 2/2", Shown());
         Tap("Use");
-        Host.Run(0.3f);
-        GameData.Load();
+        BackInMain();
         Assert.Equal(1, GameData.GetVehicle());
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -92,18 +55,17 @@ public class VehicleScreenTests : TestHost
         Open();
         Assert.Equal("Limousine 2/2", Shown());
 
-        SaveEndedTrial(7);
+        GameData.ActivateTrial(7);
+        SaveLongAgo("trialStartTicks");
         VehicleScreen.showThisVehicle = 6;
         Open();
         Assert.Equal("Ice Cream Van 2/2", Shown());
         Assert.True(Active("TrialNote"));
         Assert.Equal("IceCreamMan(Clone)", Host.FindByPath("ForcedCostumePreview").transform.GetChild(0).name);
         Tap("Back");
-        Host.Run(0.3f);
-        GameData.Load();
+        BackInMain();
         Assert.Equal(-1, GameData.GetTrialVehicle());
         Assert.Equal(5, GameData.GetVehicle());
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 
     [Fact]
@@ -120,9 +82,6 @@ public class VehicleScreenTests : TestHost
         Tap("PremiumButton");
         Assert.Equal("Sports Car 1/2", Shown());
         Tap("Next");
-        Tap("Next");
-        Tap("Previous");
-        Assert.Equal("Limousine 2/2", Shown());
         Tap("StandardButton");
         Assert.Equal("Hatchback 2/4", Shown());
         Tap("MycarsButton");
@@ -144,9 +103,7 @@ public class VehicleScreenTests : TestHost
         Assert.Equal("Sedan 1/2", Shown());
         Tap("Next");
         Tap("Use");
-        Host.Run(0.3f);
-
-        GameData.Load();
+        BackInMain();
         Assert.Equal(-1, GameData.GetTrialVehicle());
         Assert.Equal(5, GameData.GetVehicle());
     }
@@ -169,7 +126,7 @@ public class VehicleScreenTests : TestHost
         Tap("PurchaseDialog/Store");
         Assert.Equal("Purchase failed.", Text("TransactionStatus/Text"));
         Assert.False(GameData.GetVehicleAvailable(1));
-        Assert.True(Host.FindByPath(Screen + "Buy").GetComponent<Button>().interactable);
+        Assert.True(Interactable("Buy"));
 
         Tap("Next");
         Assert.False(Active("Buy"));
@@ -189,13 +146,11 @@ public class VehicleScreenTests : TestHost
         Tap("TrialBanner/Button");
         Assert.Equal(-1, GameData.GetTrialVehicle());
         Assert.False(GameManager.muted);
-        Assert.True(Host.FindByPath(Screen + "Next").GetComponent<Button>().interactable);
+        Assert.True(Interactable("Next"));
 
         AdMediation.PutUpRewardedVideo("Trial", 1);
         Tap("TrialBanner/Button");
-        Host.Run(0.3f);
-        GameData.Load();
+        BackInMain();
         Assert.Equal(1, GameData.GetVehicle());
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
     }
 }

@@ -166,27 +166,23 @@ public class VertexFilterTests : TestHost
         }
     }
 
-    /// <summary>A new start of the app on the same data folder.</summary>
+    /// <summary>A new start of the app on the same data folder, into the main scene.</summary>
     static void Restart(string data)
     {
-        Host.Reset(data);
-        GameData.Load();
-        Scenes.Register();
+        Start(data);
         WorldBuilder.bakedSectionMeshes = null;
         SceneManager.LoadScene(1);
     }
 
-    [Theory]
-    [InlineData(0)]
-    [InlineData(-1)]
-    public void MeshInfoRefusesAWrongMagicNumberOrTrailer(int at)
+    // A wrong trailer is refused in SectionsAreBakedLitAndCachedForTheNextStart.
+    [Fact]
+    public void MeshInfoRefusesAWrongMagicNumber()
     {
         SceneManager.LoadScene(1);
         var output = new MemoryStream();
         VertexFilteredMeshInfo.FromMesh(SceneMesh("StartSection/Bake_0")).Write(output);
         byte[] bytes = output.ToArray();
-        Assert.True(new VertexFilteredMeshInfo().Read(new MemoryStream(bytes)));
-        bytes[at < 0 ? bytes.Length + at : at] ^= 0x40;
+        bytes[0] ^= 0x40;
         Assert.False(new VertexFilteredMeshInfo().Read(new MemoryStream(bytes)));
     }
 }

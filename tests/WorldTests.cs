@@ -147,8 +147,7 @@ public class WorldTests : TestHost
         Assert.Equal(pooled, again[1].transform.parent.childCount);
         Assert.Equal(firstNoVariants, Snapshot(again, false));
 
-        Host.Reset();
-        Scenes.Register();
+        Start();
         Assert.Equal(first, Snapshot(Build(6)));
         Assert.NotEqual(first, Snapshot(Build(7)));
     }

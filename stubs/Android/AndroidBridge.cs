@@ -29,11 +29,10 @@ namespace UnityEngine
         static string intentData;
 
         // The activity's intent: made from Host.LaunchIntentData, and made again whenever that changes.
-        public static Intent currentIntent { get; private set; }
+        static Intent currentIntent;
 
-        // The text of the last toast shown, and every toast shown, oldest first.
+        // The text of the last toast shown.
         public static string lastToast { get; private set; }
-        public static readonly List<string> toasts = new List<string>();
 
         // Intents passed to startActivity, oldest first.
         public static readonly List<Intent> startedIntents = new List<Intent>();
@@ -47,9 +46,9 @@ namespace UnityEngine
             Host.onReset += Clear;
         }
 
-        public static void RegisterService(string action, string packageName, object binder = null)
+        public static void RegisterService(string action, string packageName)
         {
-            services.Add(new Service { action = action, packageName = packageName, binder = binder ?? new object() });
+            services.Add(new Service { action = action, packageName = packageName, binder = new object() });
         }
 
         public static void Clear()
@@ -57,7 +56,6 @@ namespace UnityEngine
             intentData = null;
             currentIntent = null;
             lastToast = null;
-            toasts.Clear();
             startedIntents.Clear();
             services.Clear();
             boundConnections.Clear();
@@ -87,7 +85,6 @@ namespace UnityEngine
         internal static void ShowToast(string text)
         {
             lastToast = text;
-            toasts.Add(text);
         }
 
         internal static List<object> FindServices(Intent intent)

@@ -80,10 +80,6 @@ namespace UnityEngine
             public readonly List<string> categories = new List<string>();
             public Bundle extras;
 
-            public Intent()
-            {
-            }
-
             public Intent(string action)
             {
                 this.action = action;
@@ -108,9 +104,6 @@ namespace UnityEngine
 
             public Intent putExtra(string name, string value) { return Put(name, value); }
             public Intent putExtra(string name, float value) { return Put(name, value); }
-            public Intent putExtra(string name, int value) { return Put(name, value); }
-            public Intent putExtra(string name, long value) { return Put(name, value); }
-            public Intent putExtra(string name, bool value) { return Put(name, value); }
 
             Intent Put(string name, object value)
             {
@@ -157,11 +150,6 @@ namespace UnityEngine
                     return (float)value;
                 }
                 return 0f;
-            }
-
-            public void putFloat(string key, float value)
-            {
-                values[key] = value;
             }
         }
 
@@ -216,16 +204,6 @@ namespace UnityEngine
             public JavaList(List<object> items)
             {
                 this.items = items;
-            }
-
-            public int size()
-            {
-                return items.Count;
-            }
-
-            public object get(int index)
-            {
-                return items[index];
             }
 
             public bool isEmpty()

@@ -72,7 +72,7 @@ public static class Commands
         Host.SetTouches(new Touch { phase = TouchPhase.Began, position = position });
         Host.Step();
         Host.SetTouches(new Touch { phase = TouchPhase.Ended, position = position });
-        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current) { position = position }, ExecuteEvents.pointerClickHandler);
+        ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
         Host.Step();
         return "ok";
     }

@@ -26,7 +26,7 @@ public static partial class Scenes
             {
                 var pickup = new GameObject(type);
                 pickup.AddComponent<Pickup>();
-                pickup.AddComponent<BoxCollider>().isTrigger = true;
+                pickup.AddComponent<BoxCollider>();
                 return pickup;
             });
         }

@@ -35,17 +35,13 @@ public static class AdMediation
     }
 
     /// <summary>
-    /// Calls onReward with the video's reward (amount 0 when no video is available), then onClosed.
+    /// Calls onReward with the video's reward when a video is available, then onClosed.
     /// </summary>
     public static void ShowRewardedVideo(Action<string, int> onReward, Action onClosed, string placementName, string rewardName = null, int rewardAmount = 0)
     {
         if (videoAvailable)
         {
             onReward(videoRewardName, videoRewardAmount);
-        }
-        else
-        {
-            onReward(rewardName, 0);
         }
         onClosed();
     }

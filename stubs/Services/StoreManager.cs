@@ -18,7 +18,6 @@ public static class StoreManager
 
     public class StoreProduct
     {
-        public string productIdentifier;
         public string price;
     }
 
@@ -37,7 +36,6 @@ public static class StoreManager
     public static void PutUpForSale(string productIdentifier, string price)
     {
         StoreProduct product = new StoreProduct();
-        product.productIdentifier = productIdentifier;
         product.price = price;
         productsForSale[productIdentifier] = product;
     }

@@ -21,12 +21,10 @@ namespace UnityEngine
     public sealed partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal int m_WaitFrame;        // may resume only in a later frame
         internal double m_ResumeTime;    // scaled time (WaitForSeconds)
-        internal Coroutine m_WaitFor;
 
         internal Coroutine()
         {
@@ -36,15 +34,9 @@ namespace UnityEngine
     // Everything loads at once here, so every operation is done when it is returned.
     public partial class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return true; } }
-
-        public float progress { get { return 1f; } }
     }
 
     public partial class ResourceRequest : AsyncOperation
     {
-        internal Object m_Asset;
-
-        public Object asset { get { return m_Asset; } }
     }
 }

@@ -89,19 +89,13 @@ namespace UnityEngine
             {
                 return;
             }
-            object result = null;
             try
             {
-                result = method.Invoke(target, null);
+                method.Invoke(target, null);
             }
             catch (TargetInvocationException e)
             {
                 ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-            }
-            IEnumerator routine = result as IEnumerator;
-            if (routine != null && target is MonoBehaviour)
-            {
-                StartCoroutine((MonoBehaviour)target, routine);
             }
         }
 
@@ -392,7 +386,6 @@ namespace UnityEngine
             }
             Coroutine co = new Coroutine();
             co.m_Owner = owner;
-            co.m_Routine = routine;
             co.m_Stack.Push(routine);
             coroutines.Add(co);
             Advance(co);
@@ -450,10 +443,6 @@ namespace UnityEngine
                 {
                     co.m_ResumeTime = Time.s_Time + ((WaitForSeconds)y).m_Seconds;
                 }
-                else if (y is Coroutine)
-                {
-                    co.m_WaitFor = (Coroutine)y;
-                }
                 return;
             }
         }
@@ -471,15 +460,7 @@ namespace UnityEngine
                     co.m_Done = true;
                     continue;
                 }
-                if (co.m_WaitFor != null)
-                {
-                    if (!co.m_WaitFor.m_Done)
-                    {
-                        continue;
-                    }
-                    co.m_WaitFor = null;
-                }
-                else if (Time.s_FrameCount <= co.m_WaitFrame || Time.s_Time < co.m_ResumeTime)
+                if (Time.s_FrameCount <= co.m_WaitFrame || Time.s_Time < co.m_ResumeTime)
                 {
                     continue;
                 }
@@ -696,7 +677,7 @@ namespace UnityEngine
                         list.Add(new FieldSpec
                         {
                             field = f,
-                            serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized,
+                            serialized = f.IsPublic && !f.IsNotSerialized,
                         });
                     }
                 }
@@ -844,10 +825,10 @@ namespace UnityEngine
             }
         }
 
-        // Host.Reset: every object is dropped without messages.
+        // Host.Reset: every object is dropped. Scene objects go as they do when a scene is unloaded, so that
+        // OnDisable and OnDestroy drop their hooks; assets go without messages.
         internal static void Clear()
         {
-            // Scene objects go as they do when a scene is unloaded: OnDisable and OnDestroy drop their hooks.
             foreach (GameObject go in sceneObjects.ToArray())
             {
                 if (!go.m_Destroyed && go.m_Transform.m_Parent == null)

@@ -28,14 +28,6 @@ namespace UnityEngine
             m_Components.Add(m_Transform);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         // A bare object for Instantiate: no transform yet, not registered.
         internal GameObject(bool bare)
         {
@@ -73,11 +65,6 @@ namespace UnityEngine
             Engine.ActiveChanged(this, before);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -92,16 +79,6 @@ namespace UnityEngine
             if (componentType == typeof(RectTransform))
             {
                 return MakeRectTransform();
-            }
-            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type needed in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (needed != null && GetComponent(needed) == null)
-                    {
-                        AddComponent(needed);
-                    }
-                }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.m_GameObject = this;

@@ -137,24 +137,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetButton(string virtualButton, bool down)
-        {
-            if (down)
-            {
-                Input.s_Buttons.Add(virtualButton);
-            }
-            else
-            {
-                Input.s_Buttons.Remove(virtualButton);
-            }
-        }
-
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.s_Width = width;
-            Screen.s_Height = height;
-        }
-
         // Adds a line to Log (and prints it when EchoLog is set).
         public static void WriteLog(string line)
         {

@@ -27,11 +27,6 @@ namespace UnityEngine
             m_Name = value;
         }
 
-        public int GetInstanceID()
-        {
-            return m_InstanceId;
-        }
-
         static bool IsNull(Object o)
         {
             return (object)o == null || o.m_Destroyed;
@@ -112,28 +107,7 @@ namespace UnityEngine
             return (T)Engine.Clone(original, parent, false, null, null);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Engine.Clone(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Clone(original, parent, false, position, rotation);
-        }
-
         // Components on active scene objects only, as in Unity.
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();

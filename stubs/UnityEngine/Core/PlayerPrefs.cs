@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public partial class PlayerPrefs
     {
-        // key -> [type, value]; type is "int", "float" or "string"
+        // key -> [type, value]; type is "int"
         static Dictionary<string, string[]> s_Values;
 
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
@@ -60,52 +60,9 @@ namespace UnityEngine
             Set(key, "int", value.ToString(CultureInfo.InvariantCulture));
         }
 
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key, "float");
-            return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, "float", value.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            return Get(key, "string") ?? defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Set(key, "string", value);
-        }
-
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()

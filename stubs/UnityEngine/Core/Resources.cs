@@ -176,9 +176,8 @@ namespace UnityEngine
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object
         {
-            ResourceRequest request = new ResourceRequest();
-            request.m_Asset = Load<T>(path);
-            return request;
+            Load<T>(path);
+            return new ResourceRequest();
         }
 
         public static AsyncOperation UnloadUnusedAssets()
@@ -187,7 +186,7 @@ namespace UnityEngine
         }
     }
 
-    // Fills an asset's serialized fields (public or [SerializeField]) by name from JSON.
+    // Fills an asset's serialized (public) fields by name from JSON.
     internal static class JsonAsset
     {
         internal static Object Read(string file, Type type, string name)
@@ -236,7 +235,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsNotSerialized)
+                    if (!f.IsPublic || f.IsNotSerialized)
                     {
                         continue;
                     }
@@ -330,16 +329,6 @@ namespace UnityEngine
     {
         internal byte[] m_Bytes;
 
-        public TextAsset()
-        {
-            m_Bytes = new byte[0];
-        }
-
-        public TextAsset(string text)
-        {
-            m_Bytes = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             m_Bytes = bytes;
@@ -364,16 +353,5 @@ namespace UnityEngine
 
     public partial class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            Engine.SendAwakeAndEnable(so);
-            return so;
-        }
     }
 }

@@ -17,11 +17,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Name; } }
 
         public int buildIndex { get { return m_BuildIndex; } }
-
-        public bool IsValid()
-        {
-            return m_Name != null;
-        }
     }
 
     public partial class SceneManager

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Time (advanced only by Host.Step; realtimeSinceStartup is the unscaled frame time).
+// Stand-in for the Unity engine: Time (advanced only by Host.Step).
 namespace UnityEngine
 {
     public partial class Time
@@ -35,20 +35,10 @@ namespace UnityEngine
 
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 
-        public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }
-
         public static float timeScale
         {
             get { return s_TimeScale; }
             set { s_TimeScale = value; }
         }
-
-        public static float fixedDeltaTime
-        {
-            get { return s_FixedDeltaTime; }
-            set { s_FixedDeltaTime = value; }
-        }
-
-        public static int frameCount { get { return s_FrameCount; } }
     }
 }

@@ -5,11 +5,7 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public abstract partial class UnityEventBase
-    {
-    }
-
-    public partial class UnityEvent : UnityEventBase
+    public partial class UnityEvent
     {
         readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
@@ -18,17 +14,7 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            m_Calls.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_Calls.Clear();
-        }
-
-        // Listeners added or removed while invoking take effect on the next Invoke.
+        // Listeners added while invoking take effect on the next Invoke.
         public void Invoke()
         {
             foreach (UnityAction call in m_Calls.ToArray())

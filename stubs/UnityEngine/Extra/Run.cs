@@ -7,11 +7,6 @@ namespace UnityEngine
     {
         public Vector3 relativeVelocity { get; set; }
         public Collider collider { get; set; }
-
-        public GameObject gameObject
-        {
-            get { return collider.gameObject; }
-        }
     }
 
     public partial class WheelCollider
@@ -24,30 +19,19 @@ namespace UnityEngine
     {
     }
 
-    // Data only: it keeps what it was asked to play.
+    // Data only: nothing is played.
     public partial class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool isPlaying { get; private set; }
-        public AudioClip lastOneShot { get; private set; }
-        public int oneShotCount { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
 
         public void PlayOneShot(AudioClip clip)
         {
-            lastOneShot = clip;
-            oneShotCount++;
         }
     }
 }

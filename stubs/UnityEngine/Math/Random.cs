@@ -6,23 +6,14 @@ namespace UnityEngine
     public static partial class Random
     {
         static uint s0, s1, s2, s3;
-        static int m_Seed;
 
         static Random()
         {
             InitState(Environment.TickCount);
         }
 
-        // Unity 5's older way to seed.
-        public static int seed
-        {
-            get { return m_Seed; }
-            set { InitState(value); }
-        }
-
         public static void InitState(int seed)
         {
-            m_Seed = seed;
             s0 = (uint)seed;
             s1 = s0 * 1812433253u + 1u;
             s2 = s1 * 1812433253u + 1u;

@@ -4,13 +4,6 @@ namespace UnityEngine
     public partial class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-
-        // World-space box around the collider.
-        public virtual Bounds bounds
-        {
-            get { return new Bounds(transform.position, Vector3.zero); }
-        }
     }
 
     public partial class BoxCollider : Collider
@@ -18,7 +11,8 @@ namespace UnityEngine
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
 
-        public override Bounds bounds
+        // World-space box around the collider.
+        public Bounds bounds
         {
             get
             {

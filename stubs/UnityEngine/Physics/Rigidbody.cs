@@ -4,10 +4,7 @@ namespace UnityEngine
     public partial class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
 
         public Vector3 position
         {

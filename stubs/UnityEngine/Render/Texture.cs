@@ -12,10 +12,6 @@ namespace UnityEngine
 
     public partial class Texture2D : Texture
     {
-        internal Texture2D()
-        {
-        }
-
         public Texture2D(int width, int height)
         {
             m_Width = width;
@@ -38,17 +34,12 @@ namespace UnityEngine
 
     public partial class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        // in pixels, as in Unity
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite sprite = new Sprite();
-            sprite.texture = texture;
             sprite.rect = rect;
-            sprite.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             return sprite;
         }
     }

@@ -40,41 +40,18 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public abstract partial class AbstractEventData
-    {
-        public bool used { get; private set; }
-
-        public virtual void Use()
-        {
-            used = true;
-        }
-    }
-
-    public partial class BaseEventData : AbstractEventData
+    public partial class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            this.eventSystem = eventSystem;
         }
-
-        public EventSystem eventSystem { get; private set; }
     }
 
     public partial class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left = 0,
-            Right = 1,
-            Middle = 2
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public Vector2 position { get; set; }
-        public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler

@@ -9,9 +9,6 @@ namespace UnityEngine.UI
     {
         public enum Mode
         {
-            None = 0,
-            Horizontal = 1,
-            Vertical = 2,
             Automatic = 3,
             Explicit = 4
         }
@@ -71,13 +68,9 @@ namespace UnityEngine.UI
             set { clickEvents.AddOrUpdate(this, value); }
         }
 
-        // A left click on an active, interactable button invokes onClick.
+        // A click on an active, interactable button invokes onClick.
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
             if (!IsActive() || !IsInteractable())
             {
                 return;
@@ -88,6 +81,5 @@ namespace UnityEngine.UI
 
     public partial class InputField : Selectable
     {
-        public string text { get; set; } = "";
     }
 }

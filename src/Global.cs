@@ -8,7 +8,7 @@ using System.Collections;
 public static class Global
 {
     // A field, not a const, so that reading it runs the static constructor below.
-    public static string ResourceRoot = "Brakes";
+    public static string ResourceRoot = "Game";
 
     // Raise this when the light bake changes, so older cached bakes are dropped.
     public static int LightbakeVersion = 1;

@@ -83,10 +83,10 @@ public class GenerationRulesTests : TestHost
     public void AReplaysRulesHashPicksItsOwnRulesElseTheCurrentOnes()
     {
         var current = WorldRules();
-        Assert.Equal(current.hash, GenerationRules.FromResource("Brakes/rules", current.hash).hash);
-        Assert.Equal(current.hash, GenerationRules.FromResource("Brakes/rules", "00000000").hash);
+        Assert.Equal(current.hash, GenerationRules.FromResource("Game/rules", current.hash).hash);
+        Assert.Equal(current.hash, GenerationRules.FromResource("Game/rules", "00000000").hash);
 
-        string old = Path.Combine(AppContext.BaseDirectory, "Resources", "Brakes", "rules_0badf00d.txt");
+        string old = Path.Combine(AppContext.BaseDirectory, "Resources", "Game", "rules_0badf00d.txt");
         File.WriteAllText(old, "Level : Straight Level\n");
         Action hook = WorldBuilder.GetRNGSeed;
         try

@@ -18,12 +18,12 @@ public static partial class Scenes
         foreach (string prop in new[] { "Tree", "Bush", "Rock" })
             RegisterProp("Common/Props/" + prop);
         foreach (string prop in new[] { "Cactus", "SnowTree" })
-            RegisterProp("Brakes/Props/" + prop);
+            RegisterProp("Game/Props/" + prop);
     }
 
     static void RegisterSection(string name, Vector3 end, bool boxField)
     {
-        Host.RegisterPrefab("Brakes/Sections/" + name, () =>
+        Host.RegisterPrefab("Game/Sections/" + name, () =>
         {
             GameObject section = MakeSection(name, end, boxField);
             if (name == "Bumps")

@@ -47,7 +47,7 @@ public class GameDataTests : TestHost
     /// the trial vehicle driven while it runs (kept across a fresh load), and the trial ended.
     /// </summary>
     [Fact]
-    public void ATrialIsOfferedDrivenWhileItRunsAndEnded()
+    public void ATrialIsOfferedDrivenWhileItRunsAndEndsWhenItsTimeIsUp()
     {
         int limo = VehicleInfoSet.instance.GetIndex("limo");
         Assert.True(GameData.IsTrialAvailable());
@@ -60,10 +60,11 @@ public class GameDataTests : TestHost
         GameData.Load();
         Assert.Equal("limo", Play.Load().vehicleInfo.id);
 
-        GameData.CancelTrial();
-        Assert.Equal(-1, GameData.GetTrialVehicle());
+        SaveLongAgo("trialStartTicks");
+        Assert.True(GameData.IsTrialComplete());
+        Assert.Equal(0, GameData.GetVehicle());
+        GameData.ClearTrialVehicle();
         Assert.True(GameData.IsTrialAvailable());
-        Assert.Equal("sedan", Play.Load().vehicleInfo.id);
     }
 
     [Fact]

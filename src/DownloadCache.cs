@@ -196,7 +196,7 @@ public class DownloadCache
 						// keep this file, it's within capacity
 						Download file = new Download (kv.Value);
 						file.LoadMeta();
-						filesDict.Add (kv.Value, files.AddLast (file));
+						filesDict.Add (kv.Value, files.AddFirst (file));
 					}
 				}
 			} else {

@@ -10,7 +10,7 @@ public class CrashScreenTests : RunScreenTest
         Launch();
         StartRun();
         Drive(30f);
-        Play.Hit(Car, 10f);
+        Ok(Commands.Crash());
         Assert.Equal(new[] { "CrashScreen" }, Shown());
 
         Tap("CrashScreen/Screenshot");

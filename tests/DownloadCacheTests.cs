@@ -159,11 +159,13 @@ public class DownloadCacheTests : TestHost, IDisposable
         Fetch(cache, Url("/b"), "b");
         Assert.Equal(new[] { 1, 2, 1 }, new[] { Hits("/a"), Hits("/b"), Hits("/c") });
 
-        // A new cache keeps the files last accessed most recently.
+        // A new cache lets the file last accessed longest ago go first, and keeps those accessed most recently.
         File.SetLastAccessTimeUtc(cache.GetPath("c"), DateTime.UtcNow.AddHours(-2));
         File.SetLastAccessTimeUtc(cache.GetPath("b"), DateTime.UtcNow.AddHours(-1));
+        Fetch(new DownloadCache("dl", true, 2), Url("/a"), "a");
+        Assert.Equal(new[] { "a", "b" }, Directory.GetFiles(cache.cachePath).Select(Path.GetFileName).OrderBy(n => n));
         new DownloadCache("dl", true, 1);
-        Assert.Equal(new[] { "b" }, Directory.GetFiles(cache.cachePath).Select(Path.GetFileName));
+        Assert.Equal(new[] { "a" }, Directory.GetFiles(cache.cachePath).Select(Path.GetFileName));
     }
 
     [Fact]

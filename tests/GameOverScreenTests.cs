@@ -165,9 +165,12 @@ public class GameOverScreenTests : RunScreenTest
         Assert.Equal(distance, GameData.travelledDistance);
         Assert.False(BrakesReplayManager.RecordingReplay());
 
-        // The revived run's end plays the queued video; it and the next run get no offer.
-        for (int run = 0; run < 2; run++)
+        // The revived run's end plays the queued video; it and the next run get no offer (the
+        // next run tried ten times, as the offer is by chance).
+        for (int run = 0; run < 11; run++)
         {
+            if (run > 1)
+                SetStatic(typeof(GameOverScreen), "timesSinceLastRevive", 1);
             Drive(20f);
             EndRun();
             Assert.False(Find("GameOverScreen/ReviveDialog").activeSelf);

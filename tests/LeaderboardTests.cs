@@ -49,6 +49,7 @@ public class LeaderboardTests : TestHost
         Assert.Equal("Signed in", feedback.text);
         Assert.Equal(new[] { "Reset" }, screen.transform.Find("Feedback").GetComponent<Animator>().triggers);
 
+        screen.SetActive(true);
         UnityEngine.Object.Destroy(screen);
         Host.Step();
         leaderboards.DisplayFeedbackText("Late");

@@ -71,9 +71,9 @@ public class ReplayTests : TestHost
     }
 
     /// <summary>
-    /// A run on the road: pickups spawn (coins until another type comes), an armour pickup is
-    /// claimed, a hit is taken by the armour, a second crashes the vehicle, and the rider flies and
-    /// comes to rest; the run ends on the game over screen.
+    /// A run on the road, steering right: pickups spawn (coins until another type comes), an armour
+    /// pickup is claimed, a hit is taken by the armour, a second crashes the vehicle, and the rider
+    /// flies and comes to rest; the run ends on the game over screen.
     /// </summary>
     static Run RecordRun()
     {
@@ -84,6 +84,7 @@ public class ReplayTests : TestHost
         Vehicle car = StartRun();
         File.Delete(SavedFile);
         float t0 = Time.time;
+        Host.SetKey(KeyCode.RightArrow, true);
         for (int frame = 1; !File.Exists(SavedFile) && frame < 900; frame++)
         {
             if (frame <= crashFrame)
@@ -111,6 +112,7 @@ public class ReplayTests : TestHost
                 Play.Hit(car, 10f);
             }
         }
+        Host.SetKey(KeyCode.RightArrow, false);
         Assert.True(car.crashed);
         Assert.True(File.Exists(SavedFile));
         run.restPosition = car.myDriver.pelvis.transform.position;
@@ -163,6 +165,9 @@ public class ReplayTests : TestHost
                     armourTime = t;
                 if (frame < crashFrame - 10)
                     Assert.True((car.transform.position - PathAt(t)).magnitude < 0.05f, "frame " + frame);
+                // The steering, held right since the start, plays back fully right after half a second.
+                if (frame > 30 && frame < crashFrame)
+                    Assert.Equal(1f, car.inputvalue);
                 if (frame == spawnFrame)
                     for (int i = 0; i < run.spawned.Count; i++)
                         spawned.Add(Spawn(car, i));

@@ -17,13 +17,8 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>
         {
             { "com.unity3d.player.UnityPlayer", typeof(UnityPlayer) },
-            { "android.app.Activity", typeof(Activity) },
             { "android.content.Intent", typeof(Intent) },
-            { "android.os.Bundle", typeof(Bundle) },
             { "android.widget.Toast", typeof(Toast) },
-            { "android.content.pm.PackageManager", typeof(PackageManager) },
-            { "java.io.File", typeof(File) },
-            { "java.util.List", typeof(JavaList) },
         };
 
         static string intentData;

@@ -191,8 +191,7 @@ namespace UnityEngine
     {
         internal static Object Read(string file, Type type, string name)
         {
-            JsonDocumentOptions options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), options))
+            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
             {
                 Object asset = (Object)Convert(doc.RootElement, type);
                 asset.name = name;
@@ -206,14 +205,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            try
-            {
-                return (Object)Activator.CreateInstance(type, true);
-            }
-            catch (MissingMethodException)
-            {
-                return (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            }
+            return (Object)Activator.CreateInstance(type, true);
         }
 
         static void Fill(object target, JsonElement obj)
@@ -230,7 +222,6 @@ namespace UnityEngine
 
         static FieldInfo FindField(Type type, string name)
         {
-            FieldInfo loose = null;
             for (Type t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -243,13 +234,9 @@ namespace UnityEngine
                     {
                         return f;
                     }
-                    if (loose == null && string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))
-                    {
-                        loose = f;
-                    }
                 }
             }
-            return loose;
+            return null;
         }
 
         static object Convert(JsonElement v, Type type)
@@ -260,24 +247,23 @@ namespace UnityEngine
             }
             if (type == typeof(string))
             {
-                return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+                return v.GetString();
             }
             if (type == typeof(bool))
             {
-                return v.ValueKind == JsonValueKind.True || (v.ValueKind == JsonValueKind.Number && v.GetDouble() != 0);
+                return v.GetBoolean();
             }
             if (type.IsEnum)
             {
-                return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString(), true) : Enum.ToObject(type, v.GetInt64());
+                return Enum.ToObject(type, v.GetInt64());
             }
             if (type == typeof(long))
             {
-                return v.ValueKind == JsonValueKind.String ? long.Parse(v.GetString(), CultureInfo.InvariantCulture) : v.GetInt64();
+                return v.GetInt64();
             }
             if (type.IsPrimitive)
             {
-                double d = v.ValueKind == JsonValueKind.String ? double.Parse(v.GetString(), CultureInfo.InvariantCulture) : v.GetDouble();
-                return System.Convert.ChangeType(d, type, CultureInfo.InvariantCulture);
+                return System.Convert.ChangeType(v.GetDouble(), type, CultureInfo.InvariantCulture);
             }
             if (type.IsArray)
             {

@@ -78,6 +78,8 @@ public class ReplayTests : TestHost
     static Run RecordRun()
     {
         var run = new Run();
+        // A fixed seed, so the sections' own spawns leave the same types eligible every time.
+        UnityEngine.Random.InitState(7);
         // A "don't record the next run" left pending by another test is dropped by a start of its own.
         Play.Load();
         BrakesReplayManager.NotifyOnGameStart();

@@ -219,12 +219,7 @@ public static class BrakesReplayManager
 
     private static void OnVehicleCrashed()
     {
-        if (!bRecordingActive || bCrashRecorded)
-            return;
-        bCrashRecorded = true;
-        currentReplay.crashTimestamp = Time.time - currentReplay.timestampAtStart;
-        currentReplay.DeactivateVehicleRecorder();
-        currentReplay.ActivateRagdollRecorder();
+        RecordCrash(true);
     }
 
     /// <summary>
@@ -233,10 +228,20 @@ public static class BrakesReplayManager
     /// </summary>
     private static void OnVehicleCliffed()
     {
+        RecordCrash(false);
+    }
+
+    /// <summary>
+    /// Records the run's first crash: its time, and the switch to recording the ragdoll.
+    /// </summary>
+    private static void RecordCrash(bool bStopVehicleRecorder)
+    {
         if (!bRecordingActive || bCrashRecorded)
             return;
         bCrashRecorded = true;
         currentReplay.crashTimestamp = Time.time - currentReplay.timestampAtStart;
+        if (bStopVehicleRecorder)
+            currentReplay.DeactivateVehicleRecorder();
         currentReplay.ActivateRagdollRecorder();
     }
 

@@ -84,24 +84,20 @@ public class FxRecordingSystem
 
     public void Write(BinaryWriter bin)
     {
-        bin.Write((ushort)items.Count);
-        for (int i = 0; i < items.Count; i++)
+        ReplayFunctions.WriteList(items, bin, item =>
         {
-            FxItem item = items[i];
             bin.Write((short)item.type);
             bin.Write(item.timestamp);
             ReplayFunctions.WriteVector3(item.position, bin);
             ReplayFunctions.WriteQuaternion(item.rotation, bin);
             ReplayFunctions.WriteVector3(item.velocity, bin);
-        }
+        });
     }
 
     public void Read(BinaryReader bin)
     {
-        items.Clear();
         nextItem = 0;
-        int count = bin.ReadUInt16();
-        for (int i = 0; i < count; i++)
+        ReplayFunctions.ReadList(items, bin, () =>
         {
             FxItem item = new FxItem();
             item.type = bin.ReadInt16();
@@ -109,7 +105,7 @@ public class FxRecordingSystem
             item.position = ReplayFunctions.ReadVector3(bin);
             item.rotation = ReplayFunctions.ReadQuaternion(bin);
             item.velocity = ReplayFunctions.ReadVector3(bin);
-            items.Add(item);
-        }
+            return item;
+        });
     }
 }

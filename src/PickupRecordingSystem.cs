@@ -71,29 +71,26 @@ public class PickupRecordingSystem
     public void Write(BinaryWriter bin)
     {
         ReplayFunctions.WriteInt16List(spawnedPickups, bin);
-        bin.Write((ushort)claimedPickups.Count);
-        for (int i = 0; i < claimedPickups.Count; i++)
+        ReplayFunctions.WriteList(claimedPickups, bin, claim =>
         {
-            bin.Write(claimedPickups[i].timestamp);
-            bin.Write((short)claimedPickups[i].type);
-            bin.Write(claimedPickups[i].duration);
-        }
+            bin.Write(claim.timestamp);
+            bin.Write((short)claim.type);
+            bin.Write(claim.duration);
+        });
     }
 
     public void Read(BinaryReader bin)
     {
         ReplayFunctions.ReadInt16List(spawnedPickups, bin);
         nextSpawnedPickup = 0;
-        claimedPickups.Clear();
         nextClaimedPickup = 0;
-        int count = bin.ReadUInt16();
-        for (int i = 0; i < count; i++)
+        ReplayFunctions.ReadList(claimedPickups, bin, () =>
         {
             ClaimedPickup claim = new ClaimedPickup();
             claim.timestamp = bin.ReadSingle();
             claim.type = bin.ReadInt16();
             claim.duration = bin.ReadSingle();
-            claimedPickups.Add(claim);
-        }
+            return claim;
+        });
     }
 }

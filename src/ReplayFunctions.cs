@@ -13,61 +13,59 @@ public static class ReplayFunctions
     // in steps of 1/256.
     private const float FixedPointScale = 256f;
 
-    public static void WriteUInt16List(List<int> list, BinaryWriter bin)
+    /// <summary>
+    /// Writes the list's count as a UInt16, then each value with writeValue.
+    /// </summary>
+    public static void WriteList<T>(List<T> list, BinaryWriter bin, Action<T> writeValue)
     {
         bin.Write((ushort)list.Count);
         for (int i = 0; i < list.Count; i++)
         {
-            bin.Write((ushort)list[i]);
+            writeValue(list[i]);
         }
+    }
+
+    /// <summary>
+    /// Replaces the list's contents with what WriteList wrote, each value read with readValue.
+    /// </summary>
+    public static void ReadList<T>(List<T> list, BinaryReader bin, Func<T> readValue)
+    {
+        list.Clear();
+        int count = bin.ReadUInt16();
+        for (int i = 0; i < count; i++)
+        {
+            list.Add(readValue());
+        }
+    }
+
+    public static void WriteUInt16List(List<int> list, BinaryWriter bin)
+    {
+        WriteList(list, bin, value => bin.Write((ushort)value));
     }
 
     public static void ReadUInt16List(List<int> list, BinaryReader bin)
     {
-        list.Clear();
-        int count = bin.ReadUInt16();
-        for (int i = 0; i < count; i++)
-        {
-            list.Add(bin.ReadUInt16());
-        }
+        ReadList(list, bin, () => (int)bin.ReadUInt16());
     }
 
     public static void WriteInt16List(List<int> list, BinaryWriter bin)
     {
-        bin.Write((ushort)list.Count);
-        for (int i = 0; i < list.Count; i++)
-        {
-            bin.Write((short)list[i]);
-        }
+        WriteList(list, bin, value => bin.Write((short)value));
     }
 
     public static void ReadInt16List(List<int> list, BinaryReader bin)
     {
-        list.Clear();
-        int count = bin.ReadUInt16();
-        for (int i = 0; i < count; i++)
-        {
-            list.Add(bin.ReadInt16());
-        }
+        ReadList(list, bin, () => (int)bin.ReadInt16());
     }
 
     public static void WriteInt32List(List<int> list, BinaryWriter bin)
     {
-        bin.Write((ushort)list.Count);
-        for (int i = 0; i < list.Count; i++)
-        {
-            bin.Write(list[i]);
-        }
+        WriteList(list, bin, value => bin.Write(value));
     }
 
     public static void ReadInt32List(List<int> list, BinaryReader bin)
     {
-        list.Clear();
-        int count = bin.ReadUInt16();
-        for (int i = 0; i < count; i++)
-        {
-            list.Add(bin.ReadInt32());
-        }
+        ReadList(list, bin, () => bin.ReadInt32());
     }
 
     /// <summary>

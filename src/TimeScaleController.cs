@@ -36,38 +36,35 @@ public class TimeScaleController : MonoBehaviour
         TimeControlButton.onFastButtonUp -= FastButtonUp;
     }
 
-    // Each change of a button's state sets the time scale; a release of a button not held (the
-    // crash screen sends those every frame) leaves the time scale alone.
-
     public void SlowButtonDown()
     {
-        if (slowHeld)
-            return;
-        slowHeld = true;
-        ApplyTimeScale();
+        SetHeld(ref slowHeld, true);
     }
 
     public void SlowButtonUp()
     {
-        if (!slowHeld)
-            return;
-        slowHeld = false;
-        ApplyTimeScale();
+        SetHeld(ref slowHeld, false);
     }
 
     public void FastButtonDown()
     {
-        if (fastHeld)
-            return;
-        fastHeld = true;
-        ApplyTimeScale();
+        SetHeld(ref fastHeld, true);
     }
 
     public void FastButtonUp()
     {
-        if (!fastHeld)
+        SetHeld(ref fastHeld, false);
+    }
+
+    /// <summary>
+    /// Each change of a button's state sets the time scale; a release of a button not held (the
+    /// crash screen sends those every frame) leaves the time scale alone.
+    /// </summary>
+    void SetHeld(ref bool held, bool value)
+    {
+        if (held == value)
             return;
-        fastHeld = false;
+        held = value;
         ApplyTimeScale();
     }
 

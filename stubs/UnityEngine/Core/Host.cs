@@ -26,7 +26,7 @@ namespace UnityEngine
         public static void Reset()
         {
             string old = s_TempFolder;
-            string folder = Path.Combine(Path.GetTempPath(), "unity-host-" + Guid.NewGuid().ToString("N"));
+            string folder = NewTempFolder();
             Reset(folder);
             s_TempFolder = folder;
             if (old != null && Directory.Exists(old))
@@ -58,6 +58,11 @@ namespace UnityEngine
             }
         }
 
+        static string NewTempFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), "unity-host-" + Guid.NewGuid().ToString("N"));
+        }
+
         static void SetDataFolder(string dataFolder)
         {
             Application.s_PersistentDataPath = Path.Combine(dataFolder, "persistent");
@@ -71,7 +76,7 @@ namespace UnityEngine
         {
             if (Application.s_PersistentDataPath == null)
             {
-                s_TempFolder = Path.Combine(Path.GetTempPath(), "unity-host-" + Guid.NewGuid().ToString("N"));
+                s_TempFolder = NewTempFolder();
                 SetDataFolder(s_TempFolder);
             }
         }

@@ -74,18 +74,14 @@ namespace UnityEngine
             {
                 asset = new TextAsset(File.ReadAllBytes(file));
             }
-            else if (type == typeof(Texture2D))
-            {
-                Texture2D texture = new Texture2D(0, 0);
-                texture.LoadImage(File.ReadAllBytes(file));
-                asset = texture;
-            }
-            else if (type == typeof(Sprite))
+            else if (type == typeof(Texture2D) || type == typeof(Sprite))
             {
                 Texture2D texture = new Texture2D(0, 0);
                 texture.LoadImage(File.ReadAllBytes(file));
                 texture.name = name;
-                asset = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                asset = type == typeof(Sprite)
+                    ? Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f))
+                    : texture;
             }
             else
             {

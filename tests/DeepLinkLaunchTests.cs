@@ -10,12 +10,18 @@ public class DeepLinkLaunchTests : MenuTest
         return Host.FindByPath(path).GetComponent<Text>().text;
     }
 
+    /// <summary>A fresh start of the game opened with the link, and the time it takes to follow it.</summary>
+    static void LaunchWith(string link)
+    {
+        Host.LaunchIntentData = link;
+        Launch();
+        Host.Run(0.5f);
+    }
+
     [Fact]
     public void AVehicleLink_OpensTheVehicleShowroomOnThatVehicle()
     {
-        Host.LaunchIntentData = "failyrider://vehicle/pickup";
-        Launch();
-        Host.Run(0.5f);
+        LaunchWith("failyrider://vehicle/pickup");
 
         Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);
         Assert.Equal("Pickup Truck", Shown("Canvas/VehicleScreen/CarName"));
@@ -26,9 +32,7 @@ public class DeepLinkLaunchTests : MenuTest
     [InlineData("failyrider://costume/pilot")]
     public void ACostumeLink_ByIndexOrId_OpensTheCostumeShowroomOnThatCostume(string link)
     {
-        Host.LaunchIntentData = link;
-        Launch();
-        Host.Run(0.5f);
+        LaunchWith(link);
 
         Assert.Equal("CostumeSelection", SceneManager.GetActiveScene().name);
         Assert.Equal("Pilot", Shown("Canvas/CostumeScreen/CostumeName"));
@@ -40,9 +44,7 @@ public class DeepLinkLaunchTests : MenuTest
     [InlineData("failyrider://costume/-1")]
     public void AnUnknownVehicleOrCostume_IsLeftAlone(string link)
     {
-        Host.LaunchIntentData = link;
-        Launch();
-        Host.Run(0.5f);
+        LaunchWith(link);
 
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
         Assert.Equal(HUDManager.Screen.Start, HUDManager.instance.GetCurrentScreen());

@@ -26,8 +26,7 @@ static class Play
 
     public static void Hit(Vehicle vehicle, float speed)
     {
-        var collision = new Collision { relativeVelocity = Vector3.back * speed, collider = new GameObject("Wall").AddComponent<BoxCollider>() };
-        Message(vehicle, "OnCollisionEnter", collision);
+        Commands.Hit(vehicle, speed);
     }
 
     public static void Message(Component target, string name, object argument)

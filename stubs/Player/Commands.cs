@@ -105,10 +105,16 @@ public static class Commands
     {
         if (GameManager.instance == null || GameManager.instance.playerVehicle == null)
             return "no vehicle";
-        var hit = new Collision { relativeVelocity = Vector3.back * 10f, collider = new GameObject("Wall").AddComponent<BoxCollider>() };
-        typeof(Vehicle).GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameManager.instance.playerVehicle, new object[] { hit });
+        Hit(GameManager.instance.playerVehicle, 10f);
         Host.Step();
         return "ok";
+    }
+
+    /// <summary>The vehicle hits a wall at the speed, as the engine's physics would report it.</summary>
+    public static void Hit(Vehicle vehicle, float speed)
+    {
+        var hit = new Collision { relativeVelocity = Vector3.back * speed, collider = new GameObject("Wall").AddComponent<BoxCollider>() };
+        typeof(Vehicle).GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicle, new object[] { hit });
     }
 
     /// <summary>The game goes to the background and is opened again with the link, as Android does.</summary>

@@ -99,7 +99,7 @@ public class GameScreenTests : RunScreenTest
         Tap("GameScreen/Root/ItemSlot_01/LMG/Icon");
         Assert.Equal(new[] { "Shield", "LMG" }, new[] { Slot(1), Slot(2) });
         Assert.Equal("MACHINE GUN!", Text("GameScreen/Root/PickupName/Text"));
-        Tap("GameScreen/Root/ItemSlot_02/LMG/Icon");
+        Assert.Equal("not enabled: HUD/GameScreen/Root/ItemSlot_02/LMG/Icon", Commands.Tap("HUD/GameScreen/Root/ItemSlot_02/LMG/Icon"));
         Assert.Equal(new[] { "stored LMG off", "LMG on" }, events);
 
         // The shield runs out first: the machine gun closes up to the first slot.

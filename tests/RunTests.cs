@@ -103,6 +103,20 @@ public class RunTests : TestHost
     }
 
     [Fact]
+    public void TheDriveCommandMovesTheVehicleAlongTheRoadAndTakesThePickupsItMeets()
+    {
+        Play.Load();
+        Assert.StartsWith("the run has not started", Commands.Drive(10f));
+        GameManager.instance.StartGameIntro();
+        Ok(Commands.Drive(300f));
+        Assert.Equal(300f, GameData.travelledDistance, 3);
+        Assert.True(Play.Count("Pickup(Clone)") > 0);
+        GameManager.instance.Pause();
+        Assert.StartsWith("the game is paused", Commands.Drive(10f));
+        Assert.Equal(300f, GameData.travelledDistance, 3);
+    }
+
+    [Fact]
     public void ARevivedRunGoesOnFromItsDistanceAndTheNextStartsAtNought()
     {
         GameManager.reviving = true;

@@ -11,6 +11,9 @@ using UnityEngine.UI;
 
 public static class Commands
 {
+    /// <summary>The steady speed, in metres a second, at which the drive command moves the vehicle.</summary>
+    public const float driveSpeed = 30f;
+
     public static string Run(string line)
     {
         string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
@@ -26,6 +29,7 @@ public static class Commands
             case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return "ok";
             case "link": return Link(arg);
             case "crash": return Crash();
+            case "drive": return Drive(float.Parse(arg, CultureInfo.InvariantCulture));
             default: return "unknown command: " + words[0];
         }
     }
@@ -65,6 +69,8 @@ public static class Commands
             return "no button at " + path;
         if (!go.activeInHierarchy)
             return "not active: " + path;
+        if (!button.enabled)
+            return "not enabled: " + path;
         if (!button.IsInteractable())
             return "not interactable: " + path;
         // The button clicks when the finger lifts, before the scripts' Update of that frame.
@@ -108,6 +114,74 @@ public static class Commands
         Hit(GameManager.instance.playerVehicle, 10f);
         Host.Step();
         return "ok";
+    }
+
+    /// <summary>
+    /// The engine's physics drives the player's vehicle the metres forward along the road that the
+    /// sections lay, at driveSpeed over frames of 1/60 s, and reports each pickup that it passes through.
+    /// </summary>
+    public static string Drive(float metres)
+    {
+        if (GameManager.instance == null || GameManager.instance.playerVehicle == null)
+            return "no vehicle";
+        Vehicle vehicle = GameManager.instance.playerVehicle;
+        Transform car = vehicle.transform;
+        BoxCollider body = vehicle.GetComponentInChildren<BoxCollider>();
+        // A run that is about to start (the start button's fade) gets a second of frames to begin.
+        for (int i = 0; i < 60 && !GameManager.gameStarted; i++)
+            Host.Step();
+        float startZ = car.position.z;
+        Vector3 road = Vector3.zero, height = Vector3.zero;
+        var inside = new HashSet<Collider>();
+        for (float driven = 0f; driven < metres; )
+        {
+            string why = !GameManager.gameStarted ? "the run has not started" : GameManager.instance.paused ? "the game is paused"
+                : vehicle.crashed ? "the vehicle has crashed" : null;
+            if (why != null)
+                return why + string.Format(CultureInfo.InvariantCulture, " (driven {0:F0} m)", driven);
+            if (driven == 0f)
+            {
+                road = RoadPoint(startZ, car.position);
+                height = car.position - road;
+            }
+            driven = Mathf.Min(metres, driven + driveSpeed * Time.timeScale / 60f);
+            Vector3 from = road;
+            road = RoadPoint(startZ + driven, road);
+            Bounds swept = body.bounds;
+            car.position = road + height;
+            car.rotation = Quaternion.Euler(0f, (float)Math.Atan2(road.x - from.x, road.z - from.z) * Mathf.Rad2Deg, 0f);
+            vehicle.rBody.velocity = car.forward * driveSpeed;
+            swept.Encapsulate(body.bounds.min);
+            swept.Encapsulate(body.bounds.max);
+            // The pickups' colliders that the body swept through this frame, each reported once while it stays inside.
+            var now = new HashSet<Collider>();
+            foreach (Pickup pickup in PickupPool.instance.GetComponentsInChildren<Pickup>())
+            {
+                Bounds b = pickup.GetComponent<BoxCollider>().bounds;
+                if (b.min.x <= swept.max.x && b.max.x >= swept.min.x && b.min.y <= swept.max.y && b.max.y >= swept.min.y
+                    && b.min.z <= swept.max.z && b.max.z >= swept.min.z)
+                    now.Add(pickup.GetComponent<BoxCollider>());
+            }
+            foreach (Collider collider in now)
+                if (!inside.Contains(collider))
+                    typeof(Vehicle).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicle, new object[] { collider });
+            inside = now;
+            Host.Step();
+        }
+        return "ok";
+    }
+
+    /// <summary>The road's middle at z: between the ends of the section there (the start section too), else straight on from last.</summary>
+    static Vector3 RoadPoint(float z, Vector3 last)
+    {
+        WorldSection first = WorldBuilder.instance.GetFirstSection();
+        for (WorldSection section = first.previous ?? first; section != null; section = section.next)
+        {
+            Vector3 start = section.GetStartPoint().position, end = section.GetEndPoint().position;
+            if (z >= start.z && z <= end.z)
+                return Vector3.Lerp(start, end, (z - start.z) / (end.z - start.z));
+        }
+        return new Vector3(last.x, last.y, z);
     }
 
     /// <summary>The vehicle hits a wall at the speed, as the engine's physics would report it.</summary>

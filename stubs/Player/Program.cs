@@ -9,7 +9,7 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-player");
+        string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "game-player");
         Host.Reset(folder);
         Host.EchoLog = true;
         int link = Array.IndexOf(args, "--link");

@@ -2,6 +2,7 @@
 // (GameScreen, CrashScreen, GameOverScreen with its revive dialog, VehicleTrialScreen) and the coins
 // that fly to the counter (CoinBlinger).
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -60,6 +61,8 @@ public static partial class Scenes
                 !Root/$ : RectTransform OscillatingMover
                 Root/$/Image : RectTransform Image
                 Root/$/Icon : RectTransform Image Button".Replace("$", ability));
+            // The icon's button is off until its pickup is stored.
+            screen.transform.Find("Root/" + ability + "/Icon").GetComponent<Button>().enabled = false;
         }
         for (int i = 0; i < 3; i++)
             ((RectTransform)screen.transform.Find("Root/ArmorDisplay/" + i)).anchoredPosition = new Vector2(40f * (i - 1), 0f);

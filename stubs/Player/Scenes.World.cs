@@ -39,15 +39,22 @@ public static partial class Scenes
         });
     }
 
+    /// <summary>A prop that the weapons and a protected vehicle's hit throw clear: a PropEjector over its body.</summary>
     static void RegisterProp(string path)
     {
-        Host.RegisterPrefab(path, () => new GameObject(path.Substring(path.LastIndexOf('/') + 1)));
+        Host.RegisterPrefab(path, () =>
+        {
+            GameObject prop = SceneBuilder.Build(new GameObject(path.Substring(path.LastIndexOf('/') + 1)), "Body : BoxCollider Rigidbody");
+            prop.transform.Find("Body").GetComponent<Rigidbody>().isKinematic = true;
+            prop.AddComponent<PropEjector>();
+            return prop;
+        });
     }
 
     /// <summary>
     /// A section from StartPoint at its origin to EndPoint at end: a ground and a road mesh under
     /// "Meshes" on the bake material, a roadside RandomPropField (in a box area, or on the default tile
-    /// strip without one), a "Landmark" RuleProp and a pickup spawn point on the road halfway.
+    /// strip without one), a "Landmark" RuleProp and a pickup spawn point on the road halfway (between the ends, where the vehicle drives).
     /// </summary>
     static GameObject MakeSection(string name, Vector3 end, bool boxField)
     {
@@ -66,7 +73,7 @@ public static partial class Scenes
         Transform t = section.transform;
         t.Find("EndPoint").localPosition = end;
         t.Find("Landmark").localPosition = new Vector3(-6, 0, end.z / 2);
-        t.Find("PickupSpawn").localPosition = new Vector3(0, 0.5f, end.z / 2);
+        t.Find("PickupSpawn").localPosition = new Vector3(end.x / 2, 0.5f, end.z / 2);
         AddMesh(t.Find("Meshes"), MakeQuad(name + "Ground", 16, end.z, new Color(0.3f, 0.6f, 0.2f)));
         AddMesh(t.Find("Meshes"), MakeQuad("Road", 4, end.z, new Color(0.4f, 0.4f, 0.4f)));
         Transform field = t.Find("Field");

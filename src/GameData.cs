@@ -37,6 +37,7 @@ public static class GameData
         public int coinsSpent;
         public int coinsByAd;
         public int coinsForCars;
+        public int coinsPickedUp;
         public List<int> unlockedVehicles = new List<int> { 0 };
         // Costume 0 and 1 are the two riders' default costumes.
         public List<int> unlockedCostumes = new List<int> { 0, 1 };
@@ -90,7 +91,7 @@ public static class GameData
 
     #region Coins
     public static int GetTotalCoinCount()
-        => Data.coinsByAd + Data.coinsForCars - Data.coinsSpent;
+        => Data.coinsByAd + Data.coinsForCars + Data.coinsPickedUp - Data.coinsSpent;
 
     public static void SpendCoinsOnProduct(int coins)
     {
@@ -105,6 +106,14 @@ public static class GameData
     public static void AddCoinsByCoinsForCars(int coins)
     {
         Data.coinsForCars += coins;
+    }
+
+    /// <summary>
+    /// Coins picked up on the road; the run's end saves them.
+    /// </summary>
+    public static void AddCoinsPickedUp(int coins)
+    {
+        Data.coinsPickedUp += coins;
     }
 
     public static bool HasInAppPurchasedAnything()

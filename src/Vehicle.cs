@@ -231,6 +231,8 @@ public class Vehicle : MonoBehaviour
 
         FXManager.instance.CreateFX(FXManager.FXType.Pickup, pickup.transform.position, Quaternion.identity);
 
+        if (type == (int)PickupManager.PickupType.CoinPickup)
+            GameData.AddCoinsPickedUp(1);
         if (type == (int)PickupManager.PickupType.CrashEffectPickup)
             myDriver.crashEffectArmed = true;
 

@@ -97,7 +97,7 @@ public class CostumeScreenTests : ShowroomTest
     [Fact]
     public void Buy_AsksTheStore_WhichAnswersUnpaid_ACostumeNotForSaleHasNoBuy_AndBackSavesNothing()
     {
-        StoreManager.PutUpForSale("astronaut", "$1.99");
+        StoreManager.PutUpForSale("chicken", null);
         Open();
         Tap("BodyNext");
         Assert.Equal("Astronaut 2/5", Shown());

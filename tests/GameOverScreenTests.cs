@@ -38,6 +38,19 @@ public class GameOverScreenTests : RunScreenTest
     }
 
     [Fact]
+    public void ACoinPickedUpOnTheRoadCounts_AndTheGameOverSavesIt()
+    {
+        Launch();
+        StartRun();
+        PickupPool.instance.SpawnPickup(Car.transform.position + Vector3.forward * 2f, (int)PickupManager.PickupType.CoinPickup);
+        Ok(Commands.Drive(5f));
+        Assert.Equal(1, GameData.GetTotalCoinCount());
+        EndRun();
+        GameData.Load();
+        Assert.Equal(1, GameData.GetTotalCoinCount());
+    }
+
+    [Fact]
     public void ThePrizeAndCoinBannersTakeTheFirstSlots_TheRotationTheThird_PoppingInOneByOne()
     {
         GameData.AddCoinsByAd(100);

@@ -14,7 +14,6 @@ public class VehicleScreenTests : ShowroomTest
     public void BuyWithCoins_UnlocksAfterTheWait_ThenUseSavesTheCarAndGoesBack()
     {
         GameData.AddCoinsByAd(130);
-        StoreManager.PutUpForSale("hatchback", "$0.99");
         Open();
 
         Tap("Next");
@@ -112,7 +111,7 @@ public class VehicleScreenTests : ShowroomTest
     public void Buy_SaysWhenCoinsAreShort_TheStoreAnswersUnpaid_AndACarNotForSaleHasNoBuy()
     {
         GameData.AddCoinsByAd(50);
-        StoreManager.PutUpForSale("hatchback", "$0.99");
+        StoreManager.PutUpForSale("pickup", null);
         Open();
         Tap("Next");
 

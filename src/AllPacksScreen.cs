@@ -26,6 +26,14 @@ public class AllPacksScreen : MonoBehaviour
         });
     }
 
+    void OnApplicationPause(bool pauseStatus)
+    {
+        // Back from the background, a link that opened the app may be waiting. Every scene has
+        // this screen, so the main menu acts on a link that came while a showroom was open.
+        if (!pauseStatus)
+            DeepLinks.ResumeApplication();
+    }
+
     /// <summary>
     /// Gives the ID of a pack, valid now, that bundles the product, or null when there is none.
     /// </summary>

@@ -233,11 +233,4 @@ public class GameManager : MonoBehaviour
         ghost.name = "Ghost";
         return ghost;
     }
-
-    void OnApplicationPause(bool pauseStatus)
-    {
-        // Back from the background, a link that opened the app may be waiting.
-        if (!pauseStatus)
-            DeepLinks.ResumeApplication();
-    }
 }

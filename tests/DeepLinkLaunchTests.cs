@@ -60,4 +60,19 @@ public class DeepLinkLaunchTests : MenuTest
         Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);
         Assert.Equal("Scooter", Shown("Canvas/VehicleScreen/CarName"));
     }
+
+    [Fact]
+    public void ALinkThatComesWhileAShowroomIsOpen_IsHandledBackInTheMainMenu()
+    {
+        Launch();
+        EnterMain();
+        Tap("StartScreen/Main/CostumeButton");
+        Host.Run(0.5f);
+        Ok(Commands.Link("failyrider://vehicle/tank"));
+        Ok(Commands.Tap("Canvas/CostumeScreen/Back"));
+        Host.Run(1f);
+
+        Assert.Equal("VehicleSelection", SceneManager.GetActiveScene().name);
+        Assert.Equal("Tank", Shown("Canvas/VehicleScreen/CarName"));
+    }
 }

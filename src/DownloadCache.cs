@@ -241,6 +241,7 @@ public class DownloadCache
 		if (filesDict.ContainsKey (path)) {
 			if (capacity > 0) {
 				// touch it
+				File.SetLastAccessTimeUtc (path, DateTime.UtcNow);
 				files.Remove (filesDict [path]);
 				files.AddLast (filesDict [path]);
 				filesDict [path] = files.Last;

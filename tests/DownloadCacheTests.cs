@@ -169,6 +169,21 @@ public class DownloadCacheTests : TestHost, IDisposable
     }
 
     [Fact]
+    public void AReopenedCache_KeepsTheFileUsedLast()
+    {
+        var cache = new DownloadCache("dl", true, 2);
+        foreach (string name in new[] { "a", "b" })
+        {
+            File.WriteAllText(cache.GetPath(name), name);
+            cache.UseFile(name);
+        }
+        cache.UseFile("a");
+
+        new DownloadCache("dl", true, 1);
+        Assert.Equal(new[] { "a" }, Directory.GetFiles(cache.cachePath).Select(Path.GetFileName));
+    }
+
+    [Fact]
     public void ResUrls_LoadFromResources_WithoutARequest()
     {
         var cache = new DownloadCache("dl", true);

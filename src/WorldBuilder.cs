@@ -227,6 +227,8 @@ public class WorldBuilder : MonoBehaviour
   private void Awake ()
   {
     instance = this;
+    // Picks the theme and puts on its sky and ambient light before any section bakes.
+    SkyboxRenderer.LoadFromResources(-1, true);
 
     if (cache == null)
       cache = new FileCache("lightbake", Global.LightbakeVersion);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,10 +23,15 @@ public class ThemeTests : TestHost, IDisposable
     }
 
     [Fact]
-    public void TheSavedPreferencePicksTheThemeTheWorldAndTheLight()
+    public void TheSavedPreferencePicksTheThemeTheWorldTheLightAndTheStoredBakes()
     {
+        // A start on theme 0 stored its bakes; the next starts afresh on the saved theme.
+        ThemeInfo.SetTheme(0);
+        WorldBuilder.bakedSectionMeshes = null;
+        SceneManager.LoadScene(1);
         ThemeInfo.SetThemePreference(2);
         ForgetTheme();
+        WorldBuilder.bakedSectionMeshes = null;
         SceneManager.LoadScene(1);
         Host.Step();
 
@@ -35,7 +41,7 @@ public class ThemeTests : TestHost, IDisposable
         Assert.False(theme.GetState("Snow"));
         Assert.Equal("SnowTree(Clone)", Host.FindByPath("StartSection/Landmark").transform.GetChild(0).name);
 
-        theme.ApplyAmbientLightSettings();
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "lightbake", "Winter.vfm")));
         Assert.Equal(theme.ambientSkyColor, RenderSettings.ambientSkyColor);
         Assert.Equal(theme.ambientEquatorColor, RenderSettings.ambientEquatorColor);
         Assert.Equal(theme.ambientGroundColor, RenderSettings.ambientGroundColor);

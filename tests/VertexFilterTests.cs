@@ -124,7 +124,8 @@ public class VertexFilterTests : TestHost
     [Fact]
     public void SectionsAreBakedLitAndCachedForTheNextStart()
     {
-        ThemeInfo.current.ApplyAmbientLightSettings();
+        ThemeInfo theme = ThemeInfo.current;
+        Color sky = theme.ambientSkyColor;
         SceneManager.LoadScene(1);
         var start = Host.FindByPath("StartSection").transform;
         Assert.All(start.Find("Meshes").GetComponentsInChildren<MeshRenderer>(), r => Assert.False(r.enabled));
@@ -143,8 +144,8 @@ public class VertexFilterTests : TestHost
         byte[] stored = File.ReadAllBytes(file);
         try
         {
-            // The next start loads the file rather than baking with its other light.
-            RenderSettings.ambientSkyColor = Color.black;
+            // The next start loads the file rather than baking with the theme's other light.
+            theme.ambientSkyColor = Color.black;
             Restart(data);
             Mesh loaded = WorldBuilder.bakedSectionMeshes[0]["Straight"][0];
             Assert.Same(loaded, SceneMesh("Section_Pool/Straight(Clone)/Bake_0"));
@@ -160,7 +161,8 @@ public class VertexFilterTests : TestHost
         }
         finally
         {
-            ThemeInfo.current.ApplyAmbientLightSettings();
+            theme.ambientSkyColor = sky;
+            theme.ApplyAmbientLightSettings();
             Host.Reset();
             Directory.Delete(data, true);
         }

@@ -15,6 +15,7 @@ public static class GameData
 
     private static readonly TimeSpan TRIAL_DURATION = TimeSpan.FromMinutes(15);
     private static readonly TimeSpan PRESENT_INTERVAL = TimeSpan.FromHours(6);
+    private const int PRESENT_COINS = 25;
 
     /// <summary>
     /// Best distances that earn an achievement, in metres.
@@ -37,6 +38,7 @@ public static class GameData
         public int coinsSpent;
         public int coinsByAd;
         public int coinsForCars;
+        public int coinsByPresent;
         public List<int> unlockedVehicles = new List<int> { 0 };
         // Costume 0 and 1 are the two riders' default costumes.
         public List<int> unlockedCostumes = new List<int> { 0, 1 };
@@ -90,7 +92,7 @@ public static class GameData
 
     #region Coins
     public static int GetTotalCoinCount()
-        => Data.coinsByAd + Data.coinsForCars - Data.coinsSpent;
+        => Data.coinsByAd + Data.coinsForCars + Data.coinsByPresent - Data.coinsSpent;
 
     public static void SpendCoinsOnProduct(int coins)
     {
@@ -221,6 +223,15 @@ public static class GameData
     /// </summary>
     public static bool EligibleForPresentForSeason()
         => Seasons.usingPresents && TimeToNextPresent() <= TimeSpan.Zero;
+
+    /// <summary>
+    /// Gives the present's coins and starts the countdown to the next one.
+    /// </summary>
+    public static void CollectPresent()
+    {
+        Data.coinsByPresent += PRESENT_COINS;
+        Data.nextPresentTicks = (DateTime.UtcNow + PRESENT_INTERVAL).Ticks;
+    }
     #endregion
 
     #region Prizes

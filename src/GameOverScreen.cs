@@ -755,6 +755,11 @@ public class GameOverScreen : MonoBehaviour {
 
 		int numBannersActivated = 0;
 
+		// Back from the prize screen the banner is still in its slot: it now shows the coins left,
+		// or leaves when no prize is left to win.
+		if (this.prizeBanner.parent != this.transform && !UpdatePrizeBanner()) {
+			RemoveBanner(this.prizeBanner);
+		}
 		if (IsBannerEligible(this.prizeBanner)) {
 			AddBanner(this.prizeBanner);
 			numBannersActivated++;

@@ -10,8 +10,7 @@ public static partial class Scenes
     // The screens that have no script of their own; HUDManager shows and hides them.
     static readonly string[] blankScreens =
     {
-        "PresentCollectScreen", "GiftCollectScreen", "PauseScreen", "PrizeScreen", "SettingsScreen",
-        "DraranorScreen", "ScreenshotScreen", "PlayGamesScreen", "ReviveStartScreen"
+        "PauseScreen", "DraranorScreen", "ScreenshotScreen", "PlayGamesScreen", "ReviveStartScreen"
     };
 
     // The credits as the scene's text holds them, in English; CreditsScreen translates the headings.
@@ -42,7 +41,19 @@ public static partial class Scenes
         hud.transform.Find("PauseScreen/Resume").GetComponent<Button>().onClick.AddListener(manager.Pause);
         hud.transform.Find("ScreenshotScreen/Exit").GetComponent<Button>().onClick.AddListener(manager.ScreenshotMode);
         BuildStartScreen(hud);
+        // Built after the start screen, so that the start screen that the settings' BACK shows does
+        // not read the same press in that frame (and send the app home).
         SceneBuilder.Build(hud, @"
+            !SettingsScreen : RectTransform SettingsScreen
+            SettingsScreen/Back : Button
+            SettingsScreen/Credits : Button
+            !PresentCollectScreen : RectTransform PresentCollectScreen
+            PresentCollectScreen/Collect : Button
+            !GiftCollectScreen : RectTransform PresentCollectScreen
+            GiftCollectScreen/Collect : Button
+            !PrizeScreen : RectTransform PrizeScreen
+            PrizeScreen/Name : Text
+            PrizeScreen/Back : Button
             !CreditsScreen : RectTransform CreditsScreen
             CreditsScreen/Back : Button
             CreditsScreen/Text (1)/RiderCredits : Text");

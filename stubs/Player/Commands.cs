@@ -157,10 +157,11 @@ public static class Commands
             var now = new HashSet<Collider>();
             foreach (Pickup pickup in PickupPool.instance.GetComponentsInChildren<Pickup>())
             {
-                Bounds b = pickup.GetComponent<BoxCollider>().bounds;
+                BoxCollider trigger = pickup.GetComponent<BoxCollider>();
+                Bounds b = trigger.bounds;
                 if (b.min.x <= swept.max.x && b.max.x >= swept.min.x && b.min.y <= swept.max.y && b.max.y >= swept.min.y
                     && b.min.z <= swept.max.z && b.max.z >= swept.min.z)
-                    now.Add(pickup.GetComponent<BoxCollider>());
+                    now.Add(trigger);
             }
             foreach (Collider collider in now)
                 if (!inside.Contains(collider))

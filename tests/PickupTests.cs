@@ -89,7 +89,7 @@ public class PickupTests : TestHost
         GameManager.instance.StartGameIntro();
         PickupPool.instance.SpawnPickup(new Vector3(0f, 0f, 30f), (int)Type.CrashEffectPickup);
         Pickup pickup = OnRoad().Single(p => p.transform.position.z == 30f);
-        Play.Message(scooter, "OnTriggerEnter", pickup.GetComponentInChildren<Collider>());
+        Commands.Message(scooter, "OnTriggerEnter", pickup.GetComponentInChildren<Collider>());
         Assert.False(pickup.gameObject.activeSelf);
         Play.Hit(scooter, 20f);
         Assert.Equal(1, Play.Count("BrainsOut(Clone)"));
@@ -114,7 +114,7 @@ public class PickupTests : TestHost
         for (int i = 0; i < 100; i++)
             Assert.NotEqual(first, SpawnAt(z++));
         Pickup onRoad = OnRoad().Single(p => p.index == first);
-        Play.Message(car, "OnTriggerEnter", onRoad.GetComponentInChildren<Collider>());
+        Commands.Message(car, "OnTriggerEnter", onRoad.GetComponentInChildren<Collider>());
         Assert.False(onRoad.gameObject.activeSelf);
         int tries = 0;
         while (SpawnAt(z++) != first)

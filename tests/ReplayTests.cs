@@ -106,7 +106,7 @@ public class ReplayTests : TestHost
             {
                 Vector3 at = car.transform.position + Vector3.forward;
                 PickupPool.instance.SpawnPickup(at, (int)PickupManager.PickupType.ArmorPickup);
-                Play.Message(car, "OnTriggerEnter", PickupAt(at).GetComponentInChildren<Collider>());
+                Commands.Message(car, "OnTriggerEnter", PickupAt(at).GetComponentInChildren<Collider>());
                 run.claimTime = t;
             }
             else if (frame == hitFrame || frame == crashFrame)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -27,11 +26,6 @@ static class Play
     public static void Hit(Vehicle vehicle, float speed)
     {
         Commands.Hit(vehicle, speed);
-    }
-
-    public static void Message(Component target, string name, object argument)
-    {
-        target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new[] { argument });
     }
 
     /// <summary>Records the abilities' status events, e.g. "Shield on", "stored LMG off".</summary>

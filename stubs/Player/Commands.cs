@@ -165,7 +165,7 @@ public static class Commands
             }
             foreach (Collider collider in now)
                 if (!inside.Contains(collider))
-                    typeof(Vehicle).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicle, new object[] { collider });
+                    Message(vehicle, "OnTriggerEnter", collider);
             inside = now;
             Host.Step();
         }
@@ -189,7 +189,13 @@ public static class Commands
     public static void Hit(Vehicle vehicle, float speed)
     {
         var hit = new Collision { relativeVelocity = Vector3.back * speed, collider = new GameObject("Wall").AddComponent<BoxCollider>() };
-        typeof(Vehicle).GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vehicle, new object[] { hit });
+        Message(vehicle, "OnCollisionEnter", hit);
+    }
+
+    /// <summary>Calls the component's message method (private, as the scripts write them), as the engine does.</summary>
+    public static void Message(Component target, string name, object argument)
+    {
+        target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new[] { argument });
     }
 
     /// <summary>The game goes to the background and is opened again with the link, as Android does.</summary>

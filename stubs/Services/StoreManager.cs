@@ -55,11 +55,14 @@ public static class StoreManager
     /// </summary>
     public static void PutUpForSale(string productIdentifier, string price)
     {
+        if (price == null)
+        {
+            productsForSale.Remove(productIdentifier);
+            return;
+        }
         StoreProduct product = new StoreProduct();
         product.price = price;
         productsForSale[productIdentifier] = product;
-        if (price == null)
-            productsForSale.Remove(productIdentifier);
     }
 
     public static void GetStoreProducts(string[] productIdentifiers, Action<Dictionary<string, StoreProduct>> onProducts)

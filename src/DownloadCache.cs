@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using UnityEngine;
 using android.app;
@@ -85,7 +86,8 @@ public class DownloadCache
 		public int Compare(DateTime x, DateTime y)
 		{
 			int result = Comparer<DateTime>.Default.Compare(x,y);
-			return -result;
+			// Never equal, so files with the same access time are all listed.
+			return result == 0 ? 1 : -result;
 		}    
 	}
 
@@ -219,6 +221,9 @@ public class DownloadCache
 	{
 		string path = GetPath () + name;
 		if (File.Exists (path)) {
+			// a file that is not indexed yet is indexed with its meta
+			if (!filesDict.ContainsKey (path))
+				UseFile (name);
 			Download download = filesDict[path].Value;
 			if(!download.bExpires)
 			{
@@ -299,10 +304,11 @@ public class DownloadCache
 				File.Delete (path + ".meta");
 			}
 			File.Copy (origin, path);
-		} catch {
-		}
 
-		UseFile (filename);
+			UseFile (filename);
+		} catch {
+			RemoveFile (filename);
+		}
 	}
 	
 	public void CopyTo (string filename, string dest)
@@ -363,12 +369,15 @@ public class DownloadCache
 		PendingRequest req = null;
 		if(FileExists(filename))
 		{
+			byte[] bytes = null;
 			try {
 				UseFile(filename);
-				onCompletion(File.ReadAllBytes(GetPath(filename)));
+				bytes = File.ReadAllBytes(GetPath(filename));
 			}
 			catch {
 			}
+			// null if the file could not be read
+			onCompletion(bytes);
 			return;
 		}
 		else
@@ -391,6 +400,7 @@ public class DownloadCache
 		DraranorHttp request = DraranorHttp.Request("GET", url);
 		request.onResponse = (DraranorHttp http) => 
 		{
+			byte[] bytes = null;
 			if(http.errorMessage == null && http.bytes != null)
 			{
 				try
@@ -398,7 +408,7 @@ public class DownloadCache
 					File.WriteAllBytes(GetPath(filename), http.bytes);
 					UseFile(filename);
 
-					string maxAge = http.response.GetResponseHeader("max-age");
+					string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
 					if(!String.IsNullOrEmpty(maxAge))
 					{
 						SetExpiry(filename, Convert.ToInt32(maxAge));
@@ -408,18 +418,16 @@ public class DownloadCache
 						SetExpiry(filename, defaultExpirySeconds);
 					}
 					
-					req.onBytesCompletion(http.bytes);
-					pendingFetches.Remove(url);
-					return;
+					bytes = http.bytes;
 				}
 				catch(Exception e)
 				{
 				}
 			}
 			
-			// if we got here, we failed..	
-			req.onBytesCompletion (null);
+			// null if we failed..
 			pendingFetches.Remove(url);
+			req.onBytesCompletion (bytes);
 		};
 	}
 
@@ -436,12 +444,15 @@ public class DownloadCache
 		PendingRequest req = null;
 		if(FileExists(filename))
 		{
+			string text = null;
 			try {
 				UseFile(filename);
-				onCompletion(File.ReadAllText(GetPath(filename)));
+				text = File.ReadAllText(GetPath(filename));
 			}
 			catch {
 			}
+			// null if the file could not be read
+			onCompletion(text);
 			return;
 		}
 		else
@@ -462,6 +473,7 @@ public class DownloadCache
 		DraranorHttp request = DraranorHttp.Request("GET", url);
 		request.onResponse = (DraranorHttp http) => 
 		{
+			string text = null;
 			if(http.errorMessage == null && http.text != null)
 			{
 				try
@@ -469,7 +481,7 @@ public class DownloadCache
 					File.WriteAllText(GetPath(filename), http.text);
 					UseFile(filename);
 
-					string maxAge = http.response.GetResponseHeader("max-age");
+					string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
 
 					if(!String.IsNullOrEmpty(maxAge))
 					{
@@ -480,18 +492,16 @@ public class DownloadCache
 						SetExpiry(filename, defaultExpirySeconds);
 					}
 					
-					req.onStringCompletion(http.text);
-					pendingFetches.Remove(url);
-					return;
+					text = http.text;
 				}
 				catch(Exception e)
 				{
 				}
 			}
 			
-			// if we got here, we failed..	
-			req.onStringCompletion (null);
+			// null if we failed..
 			pendingFetches.Remove(url);
+			req.onStringCompletion (text);
 		};
 	}
 
@@ -536,15 +546,18 @@ public class DownloadCache
 
 		if(FileExists(filename))
 		{
+			Sprite sprite = null;
 			try {
 				UseFile(filename);
 				Texture2D t = new Texture2D(2,2);
 				t.LoadImage(File.ReadAllBytes(GetPath(filename)));
 				textureCache.Add(url, new WeakReference(t));
-				onCompletion (LoadSprite(t));
+				sprite = LoadSprite(t);
 			}
 			catch {
 			}
+			// null if the file could not be read
+			onCompletion (sprite);
 		}
 		else
 		{
@@ -566,6 +579,7 @@ public class DownloadCache
 			DraranorHttp request = DraranorHttp.Request("GET", url);
 			request.onResponse = (DraranorHttp http) => 
 			{
+				Sprite sprite = null;
 				if(http.errorMessage == null && http.bytes != null)
 				{
 					try
@@ -573,7 +587,7 @@ public class DownloadCache
 						File.WriteAllBytes(GetPath(filename), http.bytes);
 						UseFile(filename);
 
-						string maxAge = http.response.GetResponseHeader("max-age");
+						string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
 						if(!String.IsNullOrEmpty(maxAge))
 						{
 							SetExpiry(filename, Convert.ToInt32(maxAge));
@@ -588,20 +602,16 @@ public class DownloadCache
 						Texture2D t = new Texture2D(2,2);
 						t.LoadImage(http.bytes);
 						textureCache.Add(url, new WeakReference(t));
-						req.onSpriteCompletion(LoadSprite (t));
-
-						pendingFetches.Remove(url);
-
-						return;
+						sprite = LoadSprite (t);
 					}
 					catch(Exception e)
 					{
 					}
 				}
 
-				// if we got here, we failed..	
-				req.onSpriteCompletion (null);
+				// null if we failed..
 				pendingFetches.Remove(url);
+				req.onSpriteCompletion (sprite);
 			};
 		}
 	}

@@ -92,8 +92,8 @@ public class DownloadCacheTests : TestHost, IDisposable
     [Fact]
     public void FetchText_DownloadsOnce_AndServesFromCache_UntilMaxAgeRunsOut()
     {
-        Route("/news", "hello", "max-age: 3600\r\n");
-        Route("/e", "v1", "max-age: 0\r\n");
+        Route("/news", "hello", "Cache-Control: public, max-age=3600\r\n");
+        Route("/e", "v1", "Cache-Control: max-age=0\r\n");
         var cache = new DownloadCache("dl", true);
 
         Assert.Equal("hello", Fetch(cache, Url("/news")));
@@ -103,10 +103,15 @@ public class DownloadCacheTests : TestHost, IDisposable
 
         // An expired file is fetched again, also by a second cache that reads the expiry from the .meta file.
         Fetch(cache, Url("/e"));
-        Route("/e", "v2", "max-age: 0\r\n");
+        Route("/e", "v2", "Cache-Control: max-age=0\r\n");
         Assert.Equal("v2", Fetch(cache, Url("/e")));
         Fetch(new DownloadCache("dl", true), Url("/e"));
         Assert.Equal(3, Hits("/e"));
+
+        // A file on disk that this cache has not indexed is served as it is.
+        File.WriteAllText(cache.GetPath("late"), "on disk");
+        Assert.Equal("on disk", Fetch(cache, Url("/late"), "late"));
+        Assert.Equal(0, Hits("/late"));
     }
 
     [Fact]
@@ -181,6 +186,13 @@ public class DownloadCacheTests : TestHost, IDisposable
 
         new DownloadCache("dl", true, 1);
         Assert.Equal(new[] { "a" }, Directory.GetFiles(cache.cachePath).Select(Path.GetFileName));
+
+        // Files with the same access time are all counted against the capacity.
+        File.WriteAllText(cache.GetPath("b"), "b");
+        foreach (string name in new[] { "a", "b" })
+            File.SetLastAccessTimeUtc(cache.GetPath(name), new DateTime(2026, 1, 1, 0, 0, 0, DateTimeKind.Utc));
+        new DownloadCache("dl", true, 1);
+        Assert.Single(Directory.GetFiles(cache.cachePath));
     }
 
     [Fact]

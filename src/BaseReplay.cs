@@ -178,10 +178,8 @@ public class BaseReplay
 		}
 		// Now the index of the last timestamp at or before the current time, or -1 if none.
 		--i;
-		// Moves forward at most one frame per Update, so after a stall playback steps through each
-		// frame instead of skipping ahead.
-		if (i > frameIter)
-			frameIter ++;
+		// Follows the current time, so after a seek or a stall playback is at the right frame.
+		frameIter = Mathf.Max(i, 0);
 	}
     public void Update()
     {

@@ -272,6 +272,7 @@ public class BrakesReplay : BaseReplay
         if (isRecording)
         {
             frameCount = 0;
+            frameTimestamps.Clear();
             crashTimestamp = 0;
 
             vehicleID = GameData.GetVehicle();
@@ -287,6 +288,7 @@ public class BrakesReplay : BaseReplay
             themeID = ThemeInfo.currentIndex;
 
             bBigHead = playerVehicle.myDriver.bBigHead;
+            trafficSeeds.Clear();
             crashEffectReplayPickups.Clear();
             crashEffectReplayPickupsCurrent = 0;
 

@@ -160,15 +160,16 @@ public class ReplayTests : TestHost
         {
             for (int frame = 1; frame < 300; frame++)
             {
-                Host.Step(dt);
+                // One long frame, as after a stall: playback is at once where the run was then.
+                Host.Step(frame == 40 ? 0.225f : dt);
                 float t = Time.time - t0;
                 NoteEffects(fxTimes, t);
                 if (armourTime < 0f && car.abilityManager.GetCurrentArmorPoints() == 1)
                     armourTime = t;
-                if (frame < crashFrame - 10)
+                if (t < (crashFrame - 10) * dt)
                     Assert.True((car.transform.position - PathAt(t)).magnitude < 0.05f, "frame " + frame);
                 // The steering, held right since the start, plays back fully right after half a second.
-                if (frame > 30 && frame < crashFrame)
+                if (t > 30 * dt && t < crashFrame * dt)
                     Assert.Equal(1f, car.inputvalue);
                 if (frame == spawnFrame)
                     for (int i = 0; i < run.spawned.Count; i++)

@@ -73,6 +73,9 @@ public class VertexFilteredMeshInfo {
             writer.Write(color.g);
             writer.Write(color.b);
         }
+        // A mesh with fewer colours than vertices is written white for the rest.
+        for (int i = colors.Length; i < positions.Length; i++)
+            writer.Write(new byte[] { 0xff, 0xff, 0xff });
 
         uint endPos = (uint)writer.BaseStream.Position;
         writer.Write(MAGIC_NONCE1 ^ (endPos - startPos));

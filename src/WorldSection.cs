@@ -191,10 +191,11 @@ public class WorldSection : MonoBehaviour
         // 4, 4, 2.
         int uberMeshCount = Mathf.CeilToInt(float.Epsilon + (maxPos - minPos) / MaxMeshSpan);
         int uberMeshPieceCount = (combines.Count + uberMeshCount - 1) / uberMeshCount;
-        // On a forced rebake the cached array is reused and each old mesh is passed back to be
-        // rebaked.
-        if (uberMeshs == null)
-          uberMeshs = new Mesh[uberMeshCount];
+        // Only as many meshes as the pieces fill, so none is left empty.
+        uberMeshCount = (combines.Count + uberMeshPieceCount - 1) / uberMeshPieceCount;
+        // On a forced rebake the cached array is resized to the new count and each old mesh in it
+        // is passed back to be rebaked.
+        Array.Resize(ref uberMeshs, uberMeshCount);
         for (int u = 0; u < uberMeshCount; u++)
         {
           int start = u * uberMeshPieceCount;
@@ -206,11 +207,8 @@ public class WorldSection : MonoBehaviour
         }
       }
 
-      // Only new entries are added. A forced rebake writes into the array that already exists.
-      if (!gotCached)
-      {
-        WorldBuilder.bakedSectionMeshes[ThemeInfo.currentIndex].Add(cleanName, uberMeshs);
-      }
+      // A forced rebake replaces the cached entry, whose array may have been resized.
+      WorldBuilder.bakedSectionMeshes[ThemeInfo.currentIndex][cleanName] = uberMeshs;
     }
 
     // Checking for Bake_0 stops repeated bakes from adding duplicate renderer children.

@@ -490,10 +490,9 @@ public class CostumeScreen : MonoBehaviour
 		for (int i = 0; i < prefabMesh.Length; i++) {
 			// Assumes the prefab has no more meshes than the non-head filters on the model, and
 			// matches them by order.
-			driverMeshes [driver] [i].sharedMesh = prefabMesh [i].mesh;
+			driverMeshes [driver] [i].sharedMesh = prefabMesh [i].sharedMesh;
 		}
-		// The instance is needed only to read its meshes. The .mesh copies it made stay referenced
-		// by the model.
+		// The instance is needed only to read its meshes, which the model shares without copies.
 		Destroy (costumePrefab);
 
 		// The controller is reloaded only when its name differs, which avoids resetting the

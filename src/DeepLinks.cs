@@ -82,7 +82,7 @@ public class DeepLinks
 
         char[] delimiters = { '=', '&', ';'};
         // '=', '&' and ';' split alike, so "a=1&b=2" gives four parts taken as pairs; an odd count
-        // returns null, and a repeated key throws.
+        // returns null, and a repeated key keeps its last value.
         string []pairs = query.Split(delimiters);
         if (pairs.Length % 2 != 0)
         {
@@ -91,7 +91,7 @@ public class DeepLinks
 
         for (int i = 0; i < pairs.Length; i+=2)
         {
-            ret.Add(pairs[i], pairs[i+1]);
+            ret[pairs[i]] = pairs[i+1];
         }
         return ret;
     }

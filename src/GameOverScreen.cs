@@ -610,8 +610,8 @@ public class GameOverScreen : MonoBehaviour {
 		}
 
 		TimeSpan presentTime = GameData.TimeToNextPresent();
-		// Under one minute left shows READY even if the present is not yet due.
-		this.presentNextRewardText.text = (presentTime.Hours > 0 || presentTime.Minutes > 0) ? 
+		// READY once the present is due.
+		this.presentNextRewardText.text = presentTime > TimeSpan.Zero ? 
 			String.Format(Translation.Get("gameoverscreen.tillnextpresent"), presentTime.Hours, presentTime.Minutes)
 			: "READY!";
 

@@ -164,8 +164,7 @@ public class RandomPropField : MonoBehaviour {
                     if (offset.z < -2.0f)
                         continue;
 
-                    // Tile spacing here is always 2 units, whatever gridSize is set to.
-                    int tile = Mathf.RoundToInt(offset.x / 2.0f);
+                    int tile = Mathf.RoundToInt(offset.x / gridSize);
                     tileSet.Remove(tile - 1, tile + 1);
                 }
             }
@@ -204,7 +203,7 @@ public class RandomPropField : MonoBehaviour {
                 obj.transform.SetParent(transform);
         
                 // Move the object to one of the allowed spots.
-                var pos = min + new Vector3(tile * 2.0f, 0.0f, index * 2.0f);
+                var pos = min + new Vector3(tile * gridSize, 0.0f, index * gridSize);
                 RaycastHit hit;
                 // The ray starts maxHeight above the spot and reaches down to the base; when it
                 // misses, the prop stays at the base height.

@@ -209,9 +209,8 @@ public class StartScreen : MonoBehaviour
 		//======GIFT TIMER=========================================
 		System.TimeSpan nextGift = GameData.TimeToNextPresent();
 		Text presentCountdown = splashUI.transform.Find("Present/Text").GetComponent<Text>();
-		// Shows the countdown only when the minutes part is above zero; an interval of whole hours
-		// with zero minutes also shows the ready text.
-		presentCountdown.text = nextGift.Minutes > 0? string.Format(Translation.Get("gameoverscreen.tillnextpresent"), nextGift.Hours, nextGift.Minutes): Translation.Get("common.ready");
+		// Shows the countdown until the present is due, then the ready text.
+		presentCountdown.text = nextGift > System.TimeSpan.Zero? string.Format(Translation.Get("gameoverscreen.tillnextpresent"), nextGift.Hours, nextGift.Minutes): Translation.Get("common.ready");
 
 		// X-PROMO
 		XPromo xp = XPromo.instance;
@@ -222,9 +221,8 @@ public class StartScreen : MonoBehaviour
 
 		// init and set vars
 		xPromoRect = xPromotionButton.GetComponent<RectTransform>();
-		// Forced on here even when OnUpdatedXPromo just hid it for a null URL; a later
-		// onUpdatedInfo event can hide it again.
-		xPromotionButton.gameObject.SetActive( true );
+		// Shown only with a URL, as OnUpdatedXPromo does; a later onUpdatedInfo event updates it.
+		xPromotionButton.gameObject.SetActive( xp.xPromotionURL != null );
 
 		xPromotionButton.onClick.AddListener(delegate {
 			if( xp.xPromoCustomMessage != null && !Translation.bEnglish ) {
@@ -680,10 +678,10 @@ public class StartScreen : MonoBehaviour
 			}
 			// go back to the Android home screen instead of closing
 			using( AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer") ) {
-				AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
+				using( AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity") )
 				using (AndroidJavaObject i = new AndroidJavaObject("android.content.Intent", "android.intent.action.MAIN"))
 				{
-					i.Call<AndroidJavaObject>("addCategory", "android.intent.category.HOME");
+					i.Call<AndroidJavaObject>("addCategory", "android.intent.category.HOME").Dispose();
 					jo.Call("startActivity", i);
 				}
 			}

@@ -68,8 +68,8 @@ public class VertexFilter {
         while ((symbol = prod.GetNextSymbol()) != null) {
             // Special cases
             if (symbol == "Snow") {
-                // Snow is only applied when normals exist.
-                hasSnow = normals != null;
+                // Snow is only applied when normals exist; a mesh without them gives an empty array.
+                hasSnow = normals != null && normals.Length > 0;
                 continue;
             }
 

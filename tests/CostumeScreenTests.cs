@@ -34,15 +34,15 @@ public class CostumeScreenTests : ShowroomTest
         GameData.SetCostumeUnlocked(5);
         Open();
         Assert.Equal("Rider 1/5", Shown());
-        Assert.Equal("DollMale: rider Torso Instance", Doll());
+        Assert.Equal("DollMale: rider Torso", Doll());
 
         Tap("ToFemale");
         Assert.Equal("Racer 1/5", Shown());
-        Assert.Equal("DollFemale: racer Torso Instance", Doll());
+        Assert.Equal("DollFemale: racer Torso", Doll());
         Tap("BodyNext");
         Tap("BodyNext");
         Assert.Equal("Pop Star 3/5", Shown());
-        Assert.Equal("DollFemale: popstar Torso Instance", Doll());
+        Assert.Equal("DollFemale: popstar Torso", Doll());
         Assert.Equal("Confetti Rainbow Confetti", Effects());
         Tap("Use");
         BackInMain();
@@ -74,7 +74,7 @@ public class CostumeScreenTests : ShowroomTest
         Assert.Equal("Rider 2/3", Shown());
         Tap("BodyNext");
         Assert.Equal("Robot 3/3", Shown());
-        Assert.Equal("DollFemale: robot Torso Instance", Doll());
+        Assert.Equal("DollFemale: robot Torso", Doll());
         Tap("ToFemale");
         Assert.Equal("Robot 5/5", Shown());
     }
@@ -85,13 +85,13 @@ public class CostumeScreenTests : ShowroomTest
         CostumeScreen.showThisCostume = 7;
         Open();
         Assert.Equal("Witch 4/5", Shown());
-        Assert.Equal("DollFemale: witch Torso Instance", Doll());
+        Assert.Equal("DollFemale: witch Torso", Doll());
 
         GameData.SetVehicleUnlocked(7);
         GameData.SetVehicle(7);
         Open();
         Assert.Equal("Rider 1/5", Shown());
-        Assert.Equal("DollMale: IceCreamMan Torso Instance", Doll());
+        Assert.Equal("DollMale: IceCreamMan Torso", Doll());
     }
 
     [Fact]

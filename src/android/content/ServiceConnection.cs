@@ -65,15 +65,18 @@ namespace android.content
         public bool Bind(AndroidJavaObject activity, string intentName, string intentPackageName)
         {
             AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", intentName);
-            intent.Call<AndroidJavaObject>("setPackage", intentPackageName);
+            intent.Call<AndroidJavaObject>("setPackage", intentPackageName).Dispose();
             AndroidJavaObject packageManager = activity.Call<AndroidJavaObject>("getPackageManager");
             AndroidJavaObject services = packageManager.Call<AndroidJavaObject>("queryIntentServices", intent, 0);
+            packageManager.Dispose();
             // Gives up before binding when no service answers the intent within the given package.
             if (services.Call<bool>("isEmpty"))
             {
+                services.Dispose();
                 intent.Dispose();
                 return false;
             }
+            services.Dispose();
             bound = activity.Call<bool>("bindService", intent, this, BIND_AUTO_CREATE);
             intent.Dispose();
             return bound;

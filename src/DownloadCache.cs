@@ -356,6 +356,12 @@ public class DownloadCache
 		}
 	}
 
+	// The server's lifetime for a response: the max-age of its Cache-Control header, or empty.
+	static string GetMaxAge(DraranorHttp http)
+	{
+		return Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
+	}
+
 	public void FetchBytes(string url, Action<byte[]> onCompletion)
 	{
 		if(!LoadFromResources(url, onCompletion))
@@ -408,7 +414,7 @@ public class DownloadCache
 					File.WriteAllBytes(GetPath(filename), http.bytes);
 					UseFile(filename);
 
-					string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
+					string maxAge = GetMaxAge(http);
 					if(!String.IsNullOrEmpty(maxAge))
 					{
 						SetExpiry(filename, Convert.ToInt32(maxAge));
@@ -481,7 +487,7 @@ public class DownloadCache
 					File.WriteAllText(GetPath(filename), http.text);
 					UseFile(filename);
 
-					string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
+					string maxAge = GetMaxAge(http);
 
 					if(!String.IsNullOrEmpty(maxAge))
 					{
@@ -587,7 +593,7 @@ public class DownloadCache
 						File.WriteAllBytes(GetPath(filename), http.bytes);
 						UseFile(filename);
 
-						string maxAge = Regex.Match(http.response.GetResponseHeader("Cache-Control") ?? "", @"\bmax-age=(\d+)").Groups[1].Value;
+						string maxAge = GetMaxAge(http);
 						if(!String.IsNullOrEmpty(maxAge))
 						{
 							SetExpiry(filename, Convert.ToInt32(maxAge));

@@ -432,16 +432,16 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                object y = top.Current;
-                if (y is IEnumerator)
+                object yielded = top.Current;
+                if (yielded is IEnumerator)
                 {
-                    co.m_Stack.Push((IEnumerator)y);
+                    co.m_Stack.Push((IEnumerator)yielded);
                     continue;
                 }
                 co.m_WaitFrame = Time.s_FrameCount;
-                if (y is WaitForSeconds)
+                if (yielded is WaitForSeconds)
                 {
-                    co.m_ResumeTime = Time.s_Time + ((WaitForSeconds)y).m_Seconds;
+                    co.m_ResumeTime = Time.s_Time + ((WaitForSeconds)yielded).m_Seconds;
                 }
                 return;
             }

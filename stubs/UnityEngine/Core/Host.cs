@@ -112,9 +112,9 @@ namespace UnityEngine
         }
 
         // Thread-safe: the action runs on the main thread during the next Step.
-        public static void Post(Action a)
+        public static void Post(Action action)
         {
-            Engine.posted.Enqueue(a);
+            Engine.posted.Enqueue(action);
         }
 
         // The touches of the coming frame; after a frame, Ended/Canceled ones go and the rest turn Stationary.

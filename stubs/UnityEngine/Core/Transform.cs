@@ -192,14 +192,30 @@ namespace UnityEngine
     }
 
     // anchoredPosition is kept as the local x/y (anchors at the pivot).
-    public partial class RectTransform : Transform
+    public class RectTransform : Transform
     {
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; }
 
         public Vector2 anchoredPosition
         {
             get { return new Vector2(m_LocalPosition.x, m_LocalPosition.y); }
             set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); }
+        }
+
+        /// <summary>
+        /// The four corners in world space: bottom left, top left, top right, bottom right. The
+        /// stand-in keeps the pivot at the centre of a rectangle of sizeDelta.
+        /// </summary>
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            float x = sizeDelta.x * 0.5f;
+            float y = sizeDelta.y * 0.5f;
+            fourCornersArray[0] = TransformPoint(new Vector3(-x, -y, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(-x, y, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(x, y, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(x, -y, 0f));
         }
     }
 }

@@ -29,7 +29,9 @@ namespace UnityEngine
         }
     }
 
-    public partial class WheelCollider : Collider
+    public class WheelCollider : Collider
     {
+        public float motorTorque { get; set; }
+        public float steerAngle { get; set; }
     }
 }

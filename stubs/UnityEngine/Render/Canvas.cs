@@ -1,7 +1,8 @@
 // Stands in for UnityEngine.Canvas (the root of a UI; nothing is drawn).
 namespace UnityEngine
 {
-    public partial class Canvas : Behaviour
+    public class Canvas : Behaviour
     {
+        public int sortingOrder { get; set; }
     }
 }

@@ -12,7 +12,7 @@ public class GenerationRulesTests : TestHost
     static GenerationRules WorldRules()
     {
         ThemeInfo.SetTheme(0);
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         return WorldBuilder.GetRules();
     }
 
@@ -92,7 +92,7 @@ public class GenerationRulesTests : TestHost
         try
         {
             WorldBuilder.GetRNGSeed = () => WorldBuilder.rulesHash = "0badf00d";
-            SceneManager.LoadScene(1);
+            SceneManager.LoadScene(GameManager.mainScene);
             var rules = WorldBuilder.GetRules();
             Assert.NotEqual(current.hash, rules.hash);
             Assert.Equal(Enumerable.Repeat("Straight", 20), Produce(rules, "Level", new System.Random(1), 0, 20));

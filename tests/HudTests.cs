@@ -27,10 +27,10 @@ public abstract class MenuTest : TestHost, IDisposable
         Seasons.usingPresents = presents;
     }
 
-    /// <summary>Loads scene 1 and waits out the fade in.</summary>
+    /// <summary>Loads the main scene and waits out the fade in.</summary>
     protected static void Launch()
     {
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Host.Run(0.5f);
     }
 

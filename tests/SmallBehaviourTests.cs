@@ -10,7 +10,7 @@ public class SmallBehaviourTests : TestHost
     [Fact]
     public void TimeControlButtons_SetTheTimeScale_AndReleaseWhenDisabledWhileHeld()
     {
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         HUDManager.instance.GoToScreen(HUDManager.Screen.Crashed);
         GameObject slow = Host.FindByPath("HUD/CrashScreen/Slow"), fast = Host.FindByPath("HUD/CrashScreen/Fast");
         var pointer = new PointerEventData(null);

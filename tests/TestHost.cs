@@ -85,6 +85,6 @@ public abstract class ShowroomTest : TestHost
     {
         Host.Run(0.3f);
         GameData.Load();
-        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(GameManager.mainScene, SceneManager.GetActiveScene().buildIndex);
     }
 }

@@ -28,11 +28,11 @@ public class ThemeTests : TestHost, IDisposable
         // A start on theme 0 stored its bakes; the next starts afresh on the saved theme.
         ThemeInfo.SetTheme(0);
         WorldBuilder.bakedSectionMeshes = null;
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         ThemeInfo.SetThemePreference(2);
         ForgetTheme();
         WorldBuilder.bakedSectionMeshes = null;
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Host.Step();
 
         Assert.Equal(2, ThemeInfo.currentIndex);

@@ -59,7 +59,7 @@ public class VertexFilterTests : TestHost
     [Fact]
     public void RebakeMeshKeepsOneRecolouredCopyPerMeshName()
     {
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         var road = Host.FindByPath("StartSection/Meshes/Road").GetComponent<MeshFilter>();
         var pooledRoad = Host.FindByPath("Section_Pool/Straight(Clone)/Meshes/Road").GetComponent<MeshFilter>();
         Mesh source = road.sharedMesh;
@@ -84,7 +84,7 @@ public class VertexFilterTests : TestHost
         ThemeInfo.SetTheme(2);
         var theme = ThemeInfo.current;
         theme.ApplyAmbientLightSettings();
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Mesh road = SceneMesh("StartSection/Meshes/Road");
         var mirror = Matrix4x4.TRS(new Vector3(0, 0, 50), Quaternion.identity, new Vector3(-1, 1, 1));
 
@@ -101,7 +101,7 @@ public class VertexFilterTests : TestHost
     [Fact]
     public void SkinnedMeshesKeepBoneWeightsAndBindPoses()
     {
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Mesh road = SceneMesh("StartSection/Meshes/Road"), ground = SceneMesh("StartSection/Meshes/StartSectionGround");
         var moved = Matrix4x4.TRS(new Vector3(3, 0, 0), Quaternion.Euler(0, 90, 0), Vector3.one);
         var mirror = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(-1, 1, 1));
@@ -126,7 +126,7 @@ public class VertexFilterTests : TestHost
     {
         ThemeInfo theme = ThemeInfo.current;
         Color sky = theme.ambientSkyColor;
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         var start = Host.FindByPath("StartSection").transform;
         Assert.All(start.Find("Meshes").GetComponentsInChildren<MeshRenderer>(), r => Assert.False(r.enabled));
         Mesh bake = start.Find("Bake_0").GetComponent<MeshFilter>().sharedMesh;
@@ -173,14 +173,14 @@ public class VertexFilterTests : TestHost
     {
         Start(data);
         WorldBuilder.bakedSectionMeshes = null;
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
     }
 
     // A wrong trailer is refused in SectionsAreBakedLitAndCachedForTheNextStart.
     [Fact]
     public void MeshInfoRefusesAWrongMagicNumber()
     {
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         var output = new MemoryStream();
         VertexFilteredMeshInfo.FromMesh(SceneMesh("StartSection/Bake_0")).Write(output);
         byte[] bytes = output.ToArray();

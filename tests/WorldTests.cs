@@ -20,7 +20,7 @@ public class WorldTests : TestHost
     {
         Action hook = WorldBuilder.GetRNGSeed;
         WorldBuilder.GetRNGSeed = () => WorldBuilder.rngSeed = seed;
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         WorldBuilder.GetRNGSeed = hook;
         Host.Step();
         target = new GameObject("Target").transform;
@@ -140,7 +140,7 @@ public class WorldTests : TestHost
         int pooled = chain[1].transform.parent.childCount;
 
         // A reload returns the sections to the pool, and the next world reuses them.
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Assert.All(chain.Skip(1), s => Assert.True(!s.gameObject.activeSelf && s.next == null && s.previous == null));
         Host.Step();
         var again = Build(6);
@@ -168,7 +168,7 @@ public class WorldTests : TestHost
         // As GameManager.Restart does: a theme with no bakes yet gets a new pool.
         ThemeInfo.SetTheme(1);
         WorldBuilder.ThemeTearDown();
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Host.Step();
         Assert.True(pool == null);
         var desertPool = GameObject.Find("Section_Pool").transform;
@@ -178,7 +178,7 @@ public class WorldTests : TestHost
         // Back to a theme with bakes: the same pool regenerates its props and bakes.
         ThemeInfo.SetTheme(0);
         WorldBuilder.ThemeTearDown();
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         Host.Step();
         Assert.Same(desertPool, GameObject.Find("Section_Pool").transform);
         Assert.Equal(new[] { "Tree(Clone)" }, Landmarks(desertPool));

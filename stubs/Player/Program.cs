@@ -16,7 +16,7 @@ public static class Program
         if (link >= 0 && link + 1 < args.Length)
             Host.LaunchIntentData = args[link + 1];
         Scenes.Register();
-        SceneManager.LoadScene(1);
+        SceneManager.LoadScene(GameManager.mainScene);
         // The start screen's fade in: clicks count once it is over.
         Host.Run(0.5f);
         string line;

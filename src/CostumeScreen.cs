@@ -128,7 +128,7 @@ public class CostumeScreen : MonoBehaviour
 
 		// Indexed by category like categoryButtons, and supplies the label background colour in
 		// SetCategory.
-		selectionCategoryContainers = new SelectionCategoryContainer[3];
+		selectionCategoryContainers = new SelectionCategoryContainer[CATEGORY_COUNT];
 		selectionCategoryContainers [0] = categoryButtons [0].GetComponent<SelectionCategoryContainer> ();
 		selectionCategoryContainers [1] = categoryButtons [1].GetComponent<SelectionCategoryContainer> ();
 		selectionCategoryContainers [2] = categoryButtons [2].GetComponent<SelectionCategoryContainer> ();
@@ -227,7 +227,7 @@ public class CostumeScreen : MonoBehaviour
 		categorySet[2] = FindOwnedCostumes ();
 
 		// Find the current selection for each category
-		int[] currentCostume = new int[] { 
+		int[] savedCostumes = new int[] { 
 			GameData.GetCostume (0), 
 			GameData.GetCostume (1), 
 			GameData.GetCostume (GameData.GetDriver ()) };
@@ -236,7 +236,7 @@ public class CostumeScreen : MonoBehaviour
 			// FindIndex yields -1 when the saved costume is absent from a list, for example a
 			// costume not yet owned in category 2.
 			categorySelection [i] = Array.FindIndex (categorySet [i], delegate(int costume) {
-				return costume == currentCostume [i]; });
+				return costume == savedCostumes [i]; });
 		}
 
 		if (showThisCostume > -1)
@@ -295,11 +295,9 @@ public class CostumeScreen : MonoBehaviour
 
 		Array.Sort (info, delegate(CostumeItemInfo x, CostumeItemInfo y) { return x.label.CompareTo(y.label); });
 
-		int[] result = Array.ConvertAll (
+		return Array.ConvertAll (
 			info,
-			delegate(CostumeItemInfo info2) { return info2.index; });
-
-		return result;
+			delegate(CostumeItemInfo costume) { return costume.index; });
 	}
 
 	void SelectionCycle(int direction)
@@ -354,7 +352,7 @@ public class CostumeScreen : MonoBehaviour
 		EnableInteraction(false);
 		Fader.instance.FadeOut(0.15f, true, delegate { 
 			SkyboxRenderer.LoadFromResources(-1, true);
-			UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+			UnityEngine.SceneManagement.SceneManager.LoadScene(GameManager.mainScene);
 		});
 	}
 
@@ -376,8 +374,8 @@ public class CostumeScreen : MonoBehaviour
 		nextButton.interactable = enable;
 		prevButton.interactable = enable;
 
-		foreach (var ckb in categoryButtons)
-			ckb.interactable = enable;
+		foreach (var categoryButton in categoryButtons)
+			categoryButton.interactable = enable;
 
 		if( enable )
 			SetFirstButton ();
@@ -394,13 +392,13 @@ public class CostumeScreen : MonoBehaviour
 				exitButton);
 	}
 
-	public void GoToCostume(int id)
+	public void GoToCostume(int costumeIndex)
 	{
-		CostumeItemInfo info = CostumeInfoSet.instance.data[id];
+		CostumeItemInfo info = CostumeInfoSet.instance.data[costumeIndex];
 		int driver = info.driver;
 
 		categorySelection [driver] = Array.FindIndex (categorySet [driver], delegate(int idx) {
-			return idx == id;
+			return idx == costumeIndex;
 		});
 
 		SetCategory (driver, true);

@@ -13,8 +13,7 @@ public class CrashScreen : MonoBehaviour
 
 	void Awake()
 	{
-		Transform xForm = transform;
-		endButton = xForm.Find("EndButton").GetComponent<Button>();
+		endButton = transform.Find("EndButton").GetComponent<Button>();
 		endButton.onClick.AddListener (OnEndClicked);
 
 		screenshotButton = transform.Find ("Screenshot").GetComponent<Button>();

@@ -72,8 +72,7 @@ public class DownloadCache
 		{
 			if(!bExpires)
 				return false;
-			DateTime present = DateTime.UtcNow;
-			if(present <= expiry)
+			if(DateTime.UtcNow <= expiry)
 				return false;
 			return true;
 
@@ -634,8 +633,7 @@ public class DownloadCache
 		Rect rec = new Rect (0f, 0f, tex.width, tex.height);
 		Vector2 pivotPoint = Vector2.zero;
 
-		Sprite sprite = Sprite.Create (tex, rec, pivotPoint);
-		return sprite;
+		return Sprite.Create (tex, rec, pivotPoint);
 	}
 
 	bool LoadFromResources(string url, Action<string> onCompletion)
@@ -646,11 +644,11 @@ public class DownloadCache
 		{
 			try {
 				string resname = url.Substring(resourceUrlProtocol.Length);
-				TextAsset c = Resources.Load<TextAsset>(resname);
+				TextAsset asset = Resources.Load<TextAsset>(resname);
 				
-				if(c != null)
+				if(asset != null)
 				{
-					onCompletion(c.ToString());
+					onCompletion(asset.ToString());
 					return true;
 				}
 			}
@@ -673,11 +671,11 @@ public class DownloadCache
 			try {
 				string resname = url.Substring(resourceUrlProtocol.Length);
 
-				TextAsset c = Resources.Load<TextAsset>(resname);
+				TextAsset asset = Resources.Load<TextAsset>(resname);
 				
-				if(c != null)
+				if(asset != null)
 				{
-					onCompletion(c.bytes);
+					onCompletion(asset.bytes);
 					return true;
 				}
 			}
@@ -700,11 +698,11 @@ public class DownloadCache
 			try {
 				string resname = url.Substring(resourceUrlProtocol.Length);
 				
-				Sprite c = Resources.Load<Sprite>(resname);
+				Sprite sprite = Resources.Load<Sprite>(resname);
 				
-				if(c != null)
+				if(sprite != null)
 				{
-					onCompletion(c);
+					onCompletion(sprite);
 					return true;
 				}
 			}

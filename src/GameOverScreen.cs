@@ -203,7 +203,7 @@ public class GameOverScreen : MonoBehaviour {
 		rewardVideoButtons.Clear();
 
 
-		this.prizeBanner = myTransform.Find("PrizeBanner") as Transform;
+		this.prizeBanner = myTransform.Find("PrizeBanner");
 		this.prizeNextRoot = this.prizeBanner.Find("NextReward").gameObject;
 		this.prizeNextMessage = this.prizeBanner.Find("NextReward/Text").GetComponent<Text>();
 
@@ -219,7 +219,7 @@ public class GameOverScreen : MonoBehaviour {
 		allBannerCandidates.Add(prizeBanner);
 
 		
-		this.earnBanner = myTransform.Find("CoinBanner") as Transform;
+		this.earnBanner = myTransform.Find("CoinBanner");
 		this.earnClaimRoot = this.earnBanner.Find("Reward").gameObject;
 		this.earnRewardAmount = this.earnBanner.Find("Reward/Text").GetComponent<Text>();
 		this.earnReadyRoot = this.earnBanner.Find("Ready").gameObject;
@@ -251,7 +251,7 @@ public class GameOverScreen : MonoBehaviour {
 
 		
 		List<Transform> cyclingBannerCandidates = new List<Transform>(0);
-		this.playFailyTumblerBanner = myTransform.Find("PlayFailyTumbler") as Transform;
+		this.playFailyTumblerBanner = myTransform.Find("PlayFailyTumbler");
 		this.playFailyTumblerBannerButton = playFailyTumblerBanner.GetComponent<Button>();
 		this.playFailyTumblerBannerButton.onClick.AddListener(() => {
 			string url = string.Empty;
@@ -263,7 +263,7 @@ public class GameOverScreen : MonoBehaviour {
 		cyclingBannerCandidates.Add(playFailyTumblerBanner);
 		allBannerCandidates.Add(playFailyTumblerBanner);
 
-		this.playFailyBrakesBanner = myTransform.Find("PlayFailyBrakes") as Transform;
+		this.playFailyBrakesBanner = myTransform.Find("PlayFailyBrakes");
 		this.playFailyBrakesBannerButton = playFailyBrakesBanner.GetComponent<Button>();
 		this.playFailyBrakesBannerButton.onClick.AddListener(() => {
 			string url = string.Empty;
@@ -275,7 +275,7 @@ public class GameOverScreen : MonoBehaviour {
 		cyclingBannerCandidates.Add(playFailyBrakesBanner);
 		allBannerCandidates.Add(playFailyBrakesBanner);
 
-		this.playFailyRiderBanner = myTransform.Find("PlayFailyRider") as Transform;
+		this.playFailyRiderBanner = myTransform.Find("PlayFailyRider");
 		this.playFailyRiderBannerButton = playFailyRiderBanner.GetComponent<Button>();
 		this.playFailyRiderBannerButton.onClick.AddListener(() => {
 			string url = string.Empty;
@@ -287,7 +287,7 @@ public class GameOverScreen : MonoBehaviour {
 		cyclingBannerCandidates.Add(playFailyRiderBanner);
 		allBannerCandidates.Add(playFailyRiderBanner);
 
-		this.ghostBanner = myTransform.Find("GhostBanner") as Transform;
+		this.ghostBanner = myTransform.Find("GhostBanner");
 		this.ghostBannerButton = ghostBanner.GetComponent<Button>();
 		this.ghostBannerButton.onClick.AddListener(() => {
 			Analytics.GameOverBanner("GhostBanner", true);
@@ -297,7 +297,7 @@ public class GameOverScreen : MonoBehaviour {
 		cyclingBannerCandidates.Add(ghostBanner);
 		allBannerCandidates.Add(ghostBanner);
 
-		this.replayBanner = myTransform.Find("ReplayBanner") as Transform;
+		this.replayBanner = myTransform.Find("ReplayBanner");
 		this.replayBannerButton = replayBanner.GetComponent<Button>();
 		this.replayBannerButton.onClick.AddListener(() => {
 			Analytics.GameOverBanner("ReplayBanner", true);
@@ -325,7 +325,7 @@ public class GameOverScreen : MonoBehaviour {
 		});
 
 
-		this.sharePopupRoot = myTransform.Find("SharePopup") as Transform;
+		this.sharePopupRoot = myTransform.Find("SharePopup");
 		this.sharePopupRoot.Find("Root/Header/Exit").GetComponent<Button>().onClick.AddListener(
 			() => ToggleReplayPopup(false));
 		this.sharePopupReplayKitButton = sharePopupRoot.Find("Root/InfoFields/TopItemRow/ReplayKit").GetComponent<Button>();
@@ -615,7 +615,7 @@ public class GameOverScreen : MonoBehaviour {
 			String.Format(Translation.Get("gameoverscreen.tillnextpresent"), presentTime.Hours, presentTime.Minutes)
 			: "READY!";
 
-		( this.sharePopupRoot.Find("Root/InfoFields/TopItemRow") as Transform ).gameObject.SetActive(!BrakesReplayManager.PlayingReplay());
+		this.sharePopupRoot.Find("Root/InfoFields/TopItemRow").gameObject.SetActive(!BrakesReplayManager.PlayingReplay());
 	}
 
 	void RefreshTopAndBottomButtonsForControllerNavigation() {

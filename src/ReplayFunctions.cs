@@ -45,7 +45,7 @@ public static class ReplayFunctions
 
     public static void ReadUInt16List(List<int> list, BinaryReader bin)
     {
-        ReadList(list, bin, () => (int)bin.ReadUInt16());
+        ReadList(list, bin, () => bin.ReadUInt16());
     }
 
     public static void WriteInt16List(List<int> list, BinaryWriter bin)
@@ -55,7 +55,7 @@ public static class ReplayFunctions
 
     public static void ReadInt16List(List<int> list, BinaryReader bin)
     {
-        ReadList(list, bin, () => (int)bin.ReadInt16());
+        ReadList(list, bin, () => bin.ReadInt16());
     }
 
     public static void WriteInt32List(List<int> list, BinaryWriter bin)

@@ -33,12 +33,12 @@ public class VehicleScreen : MonoBehaviour
     /// Rows 0 to 2 are standard, premium and special; row 3 is owned cars. Each row holds vehicle
     /// indices into vehicles.data.
     /// </summary>
-    private int[][] categorySet = new int[4][];
+    private int[][] categorySet = new int[CATEGORY_COUNT][];
     /// <summary>
     /// Remembers the position within each row so switching categories returns to the last viewed
     /// car.
     /// </summary>
-    private int[] categorySelection = new int[4];
+    private int[] categorySelection = new int[CATEGORY_COUNT];
 
     private Button useButton, buyButton;
     private Button backButton;
@@ -308,7 +308,7 @@ public class VehicleScreen : MonoBehaviour
         categorySet[1] = vehicles.premiumSet;
         categorySet[2] = vehicles.specialSet;
         var allUnlockedVehicles = Array.FindAll(vehicles.data, (info) => GameData.GetVehicleAvailable(info.index));
-        categorySet[3] = Array.ConvertAll(allUnlockedVehicles, (info) => (int)info.index);
+        categorySet[3] = Array.ConvertAll(allUnlockedVehicles, (info) => info.index);
     }
 
     private void OnEnable()
@@ -400,8 +400,8 @@ public class VehicleScreen : MonoBehaviour
         selection = categorySelection[category]; // Restore last selection
 
         // Order must match the category indices 0 to 3.
-        Color[] c = { standardBGColor, premiumBGColor, specialBGColor, mycarsBGColor };
-        carNameBG.color = c[category];
+        Color[] bgColors = { standardBGColor, premiumBGColor, specialBGColor, mycarsBGColor };
+        carNameBG.color = bgColors[category];
         selectionHighlight.target = categoryButtons[category].transform;
         UpdateState();
     }
@@ -471,7 +471,7 @@ public class VehicleScreen : MonoBehaviour
         {
             GameManager.ConfigureNextScene(false);
             SkyboxRenderer.LoadFromResources(-1, true);
-            SceneManager.LoadScene(1); // scene 1 is always main in build order
+            SceneManager.LoadScene(GameManager.mainScene); // scene 1 is always main in build order
         });
     }
 
@@ -509,13 +509,13 @@ public class VehicleScreen : MonoBehaviour
         });
     }
 
-    public void GoToVehicle(int id)
+    public void GoToVehicle(int vehicleIndex)
     {
-        VehicleInfo info = VehicleInfoSet.instance.data[id];
+        VehicleInfo info = VehicleInfoSet.instance.data[vehicleIndex];
         int cat = (info.special) ? 2 : (info.premium ? 1 : 0);
         // Sets the target position first, then forces the switch so SetCategory does not overwrite
         // it with the current selection.
-        categorySelection[cat] = Array.FindIndex(categorySet[cat], (idx) => idx == id);
+        categorySelection[cat] = Array.FindIndex(categorySet[cat], (idx) => idx == vehicleIndex);
         SetCategory(cat, true);
     }
 
@@ -727,7 +727,7 @@ public class VehicleScreen : MonoBehaviour
         GameManager.UnmuteGame();
     }
 
-    private void OnTrialAdReward(string str, int duration)
+    private void OnTrialAdReward(string rewardName, int duration)
     {
         // A zero or negative duration grants no trial, so the screen is only unlocked again.
         if (duration <= 0)

@@ -208,17 +208,17 @@ public class BaseReplay
         if (onBeforePlayFrame != null)
             this.onBeforePlayFrame();
 
-        bool allFramesPlayed = false;
+        bool framesRemaining = false;
         for (int i = 0; i < recorderObjects.Count; i++)
         {
             recorderObjects[i].PlayFrame();
             // Track whether any recorder still has frames left to play.
-            allFramesPlayed |= !recorderObjects[i].bLastFrameSet;
+            framesRemaining |= !recorderObjects[i].bLastFrameSet;
         }
 
         if (fx != null) fx.Update(UnityEngine.Time.time - this.timestampAtStart);
 
-        if (allFramesPlayed)
+        if (framesRemaining)
         {
             // Re-arms the completion callback if a recorder has frames again, for example after a
             // seek.
@@ -229,7 +229,7 @@ public class BaseReplay
             this.onAfterPlayFrame();
 
         // Fires once, on the first update when every recorder has reached its last frame.
-        if (bActive && !allFramesPlayed && !bHasPlayedLastFrame && this.onAfterPlaybackComplete != null)
+        if (bActive && !framesRemaining && !bHasPlayedLastFrame && this.onAfterPlaybackComplete != null)
         {
             this.onAfterPlaybackComplete();
             bHasPlayedLastFrame = true;
@@ -490,8 +490,8 @@ public class BaseReplay
 		MemoryStream output = SpungeCompression.Decompress( rle_data );
 
 		// Initialise the reader to start of the stream.
-		BinaryReader bin2 = new BinaryReader(output);
-		if (!LoadData( bin2, versionMajor, versionMinor ))
+		BinaryReader decompressedBin = new BinaryReader(output);
+		if (!LoadData( decompressedBin, versionMajor, versionMinor ))
 			return false;
 
 		// Now read the footer.

@@ -232,9 +232,9 @@ public class BrakesReplay : BaseReplay
         }
     }
 
-    public void AddTrafficSeed(int i)
+    public void AddTrafficSeed(int seed)
     {
-        trafficSeeds.Add(i);
+        trafficSeeds.Add(seed);
         // Keeps the cursor in step while recording, so a later lookup starts after the seeds
         // already added.
         trafficSeedCurrent++;
@@ -252,9 +252,9 @@ public class BrakesReplay : BaseReplay
         }
     }
 
-    public void AddCrashEffectPickup(int i)
+    public void AddCrashEffectPickup(int pickup)
     {
-        crashEffectReplayPickups.Add(i);
+        crashEffectReplayPickups.Add(pickup);
         crashEffectReplayPickupsCurrent++;
     }
 
@@ -418,7 +418,7 @@ public class BrakesReplay : BaseReplay
     private void CreateSteeringRecorder(int numFrames = 0)
     {
         steeringRecorder = new GenericRecordingStream<float, Vehicle>(numFrames,
-            (float d1, float d2, float interpolation, float f) =>
+            (float d1, float d2, float interpolation, float frametime) =>
             {
                 steeringRecorder.target.inputvalue = Mathf.Lerp(d1, d2, interpolation);
             },

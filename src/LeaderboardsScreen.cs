@@ -83,9 +83,9 @@ public class LeaderboardsScreen : MonoBehaviour
         /// The header button runs the given action. Entries are collected even when inactive, so
         /// they can all be filled later.
         /// </summary>
-        public LeaderboardItem(Transform r, UnityEngine.Events.UnityAction action)
+        public LeaderboardItem(Transform itemRoot, UnityEngine.Events.UnityAction action)
         {
-            root = r;
+            root = itemRoot;
             root.Find("Header").GetComponent<Button>().onClick.AddListener(action);
             entries = root.Find("EntriesScrollview/Viewport/Entries").GetComponentsInChildren<LeaderboardEntry>(true);
             animator = root.GetComponent<Animator>();

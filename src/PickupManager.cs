@@ -16,12 +16,12 @@ public class PickupManager : MonoBehaviour
         float rangeLimit;
         float nextDistanceAllowed;
 
-        public PickupInfo(PickupType n, float c, float r)
+        public PickupInfo(PickupType pickupType, float spawnChance, float limit)
         {
-            type = n;
+            type = pickupType;
 
-            chance = c;
-            rangeLimit = r;
+            chance = spawnChance;
+            rangeLimit = limit;
 
             // The first spawn of each type is pushed to a random point between half and the full
             // range limit, e.g. 250 to 500 for a 500 limit. Reset clears this to 0.
@@ -218,19 +218,19 @@ public class PickupManager : MonoBehaviour
             eligibles[i] = pickups[i].isEligible();
         }
 
-        float chance = 0f;
+        float totalChance = 0f;
         for(int i = 0; i < pickups.Length; i++)
         {
             if(eligibles[i])
             {
-                chance += pickups[i].chance;
+                totalChance += pickups[i].chance;
             }
         }
 
         int j = -1;
         // Weighted pick: with coin 1 and armor 0.1 eligible, a roll up to 1 lands on coin and a
         // roll above 1 lands on armor.
-        float f = Random.Range(0f, chance);
+        float roll = Random.Range(0f, totalChance);
         for (j = 0; j < pickups.Length; j++)
         {
             if (!eligibles[j])
@@ -238,8 +238,8 @@ public class PickupManager : MonoBehaviour
             
             // This subtracts the static spawnChances entry, the same value given to each
             // PickupInfo's chance.
-            f -= spawnChances[j];
-            if (f <= 0f)
+            roll -= spawnChances[j];
+            if (roll <= 0f)
                 break;
         }
         

@@ -16,11 +16,11 @@ public class RandomObjectOnEnable : MonoBehaviour
     void OnEnable()
     {
         // Exactly one object stays active; an empty array gives index 0 and activates nothing.
-        int i = rng.Next(objects.Length);
+        int chosen = rng.Next(objects.Length);
 
         for (int j = 0; j < objects.Length; j++)
         {
-            objects[j].SetActive(j == i);
+            objects[j].SetActive(j == chosen);
         }
     }
 }

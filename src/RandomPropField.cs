@@ -153,8 +153,8 @@ public class RandomPropField : MonoBehaviour {
         // Keeps the first row clear of the tiles next to props that the previous section's
         // matching field placed in its last row.
         if (spacedOut && section.previous != null) {
-            var prevSections = section.previous.GetComponentsInChildren<RandomPropField>();
-            foreach (var pfield in prevSections) {
+            var prevFields = section.previous.GetComponentsInChildren<RandomPropField>();
+            foreach (var pfield in prevFields) {
                 if (axiom != pfield.axiom)
                     continue;
                 foreach (var obj in pfield.props) {
@@ -173,7 +173,7 @@ public class RandomPropField : MonoBehaviour {
         var allObjs = new List<GameObject>();
         int index = 0;
         while (true) {
-            var sectionObjs = new List<GameObject>();
+            var rowObjs = new List<GameObject>();
 
             // When max is not above min, exactly min props are placed per row; otherwise the count
             // is drawn from min..max inclusive.
@@ -222,11 +222,11 @@ public class RandomPropField : MonoBehaviour {
                     // Random quarter rotation.
                     obj.transform.localEulerAngles = new Vector3(0.0f, rng.Next(4) * 90.0f, 0.0f);
                 }
-                sectionObjs.Add(obj);
+                rowObjs.Add(obj);
 
                 obj.SetActive(true);
             }
-            allObjs.AddRange(sectionObjs);
+            allObjs.AddRange(rowObjs);
 
             // z_tiles rows are generated; a value of zero or less still produces one row.
             if (++index >= z_tiles)
@@ -235,7 +235,7 @@ public class RandomPropField : MonoBehaviour {
             // Each new row starts full, and only the row just placed is blocked out of it.
             tileSet = new TileRangeSet(tileMin, tileMax);
             if (!spacedOut) continue;
-            foreach (var obj in sectionObjs) {
+            foreach (var obj in rowObjs) {
                 Vector3 offset = obj.transform.position - min;
                 int tile = Mathf.RoundToInt(offset.x / 2.0f);
                 tileSet.Remove(tile - 1, tile + 1);

@@ -27,8 +27,8 @@ public class RuleProp : MonoBehaviour {
             return;
         GenerationRules rules = WorldBuilder.GetPropRules();
         int flags = rules.GetLogicState(ThemeInfo.current.stateFlags);
-        SequenceProducer p = new SequenceProducer(rules, axiom, null, flags);
-        string propName = p.GetNextSymbol();
+        SequenceProducer producer = new SequenceProducer(rules, axiom, null, flags);
+        string propName = producer.GetNextSymbol();
         if (propName == null) 
             return;
         // The shared props folder is searched first and the ResourceRoot folder second; if neither

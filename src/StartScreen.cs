@@ -239,7 +239,7 @@ public class StartScreen : MonoBehaviour
 				xPromotionPopup.transform.Find( "Dialog/Confirm/Text" ).GetComponent<Text>().text = Translation.Get("startscreen.xPromotion.yes");
 				xPromotionPopup.transform.Find( "Dialog/Dismiss/Text" ).GetComponent<Text>().text = Translation.Get("startscreen.xPromotion.no");
 				xPromotionPopup.Show(delegate(int result) {
-					if(result != 0) {
+					if(result != (int)PopupDialog.DialogResult.Negative) {
 						Analytics.xPromoResponded( true, xp.xPromoAnalyticsStr );
 						AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Select);
 						Application.OpenURL(xp.xPromotionURL);
@@ -679,10 +679,10 @@ public class StartScreen : MonoBehaviour
 			// go back to the Android home screen instead of closing
 			using( AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer") ) {
 				using( AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity") )
-				using (AndroidJavaObject i = new AndroidJavaObject("android.content.Intent", "android.intent.action.MAIN"))
+				using (AndroidJavaObject intent = new AndroidJavaObject("android.content.Intent", "android.intent.action.MAIN"))
 				{
-					i.Call<AndroidJavaObject>("addCategory", "android.intent.category.HOME").Dispose();
-					jo.Call("startActivity", i);
+					intent.Call<AndroidJavaObject>("addCategory", "android.intent.category.HOME").Dispose();
+					jo.Call("startActivity", intent);
 				}
 			}
 		}

@@ -34,11 +34,11 @@ public class VehicleInfoSet
     /// <summary>
     /// The index of the vehicle with this id, or -1 if there is none.
     /// </summary>
-    public int GetIndex(string name)
+    public int GetIndex(string id)
     {
         for (int i = 0; i < data.Length; i++)
         {
-            if (data[i].id == name)
+            if (data[i].id == id)
                 return i;
         }
         return -1;

@@ -338,8 +338,8 @@ public class VertexFilter {
         LoadFilters();
 
         int totalVertices = 0;
-        foreach (var info in meshes)
-            totalVertices += info.vertexCount;      
+        foreach (var mesh in meshes)
+            totalVertices += mesh.vertexCount;      
 
         // Construct Bindposes.
         Matrix4x4[][] allBindPoses = Array.ConvertAll(meshes, new Converter<Mesh, Matrix4x4[]>(mesh => { return mesh.bindposes; }));

@@ -321,9 +321,9 @@ public class WorldBuilder : MonoBehaviour
       Resources.LoadAll<GameObject>("Common/Props"),
       Resources.LoadAll<GameObject>(Global.ResourceRoot + "/Props")
     };
-    var poolObject2 = new GameObject();
-    poolObject2.name = "Prop_Pool";
-    propsPool = poolObject2.AddComponent<ObjectPool>();
+    var propPoolObject = new GameObject();
+    propPoolObject.name = "Prop_Pool";
+    propsPool = propPoolObject.AddComponent<ObjectPool>();
     propsPool.Init(propArrays, true);
 
 
@@ -344,12 +344,12 @@ public class WorldBuilder : MonoBehaviour
 
   void Start ()
   {
-    GameObject firstSectionObj = GameObject.Find("StartSection");
+    GameObject startSectionObj = GameObject.Find("StartSection");
     // Only lastSection is set here. The firstSection field stays null until StartBuild.
-    WorldSection firstSection = firstSectionObj == null ? null : firstSectionObj.GetComponent<WorldSection>();
-    if (firstSection == null)
+    WorldSection startSection = startSectionObj == null ? null : startSectionObj.GetComponent<WorldSection>();
+    if (startSection == null)
       return;
-    lastSection = firstSection;
+    lastSection = startSection;
   }
 
 

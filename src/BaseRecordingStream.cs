@@ -213,13 +213,13 @@ public class BaseRecordingStream
     /// <summary>
     /// Reads the frames of a state from a stream reader, make sure the parent is also read-back first.
     /// </summary>
-    /// <param name="bin">Je reader.</param>
+    /// <param name="bin">The reader.</param>
     public virtual void Read(BinaryReader bin){ }
 
     /// <summary>
     /// Writes the frames of a state to a stream writer, make sure the parent is written first.
     /// </summary>
-    /// <param name="bin">Je reader.</param>
+    /// <param name="bin">The writer.</param>
     public virtual void Write(BinaryWriter bin){ }
 
 	/// <summary>
